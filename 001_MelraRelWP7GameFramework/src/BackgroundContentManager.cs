@@ -234,6 +234,13 @@ namespace MelraRel.WP7.GameFramework
             }
         }
         /// <summary>
+        /// 返回资源: the group and the key, in that order.
+        /// </summary>
+        public T Get<T>(string[] groupAndKey)
+        {
+            return Get<T>(groupAndKey[0], groupAndKey[1]);
+        }
+        /// <summary>
         /// 检查资源是否已经加载
         /// </summary>
         /// <param name="key"></param>

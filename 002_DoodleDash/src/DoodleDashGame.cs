@@ -53,7 +53,7 @@ namespace DoodleDash
             RecommendGameTypes = "Gambling";
 
             GameModes = new GameMode[] { 
-                new GameMode(1,"Classis",Order.Descending,ScoreFormat.Score)
+                new GameMode(1,"Classis",Order.DESC,ScoreFormat.INT)
                 };
 
             CurrentGameMode=GameModes[0];

@@ -54,6 +54,8 @@ namespace MelraRel.WP7.GameFramework.Input
 
         GamePadState lastGamePadState;
 
+        KeyboardState currentKeyboardState, lastKeyboardState;
+
         bool isAccelerometerSupported = true;
 
         Accelerometer accelerometer;
@@ -95,6 +97,9 @@ namespace MelraRel.WP7.GameFramework.Input
             // goes down. That requires exactly one Update per frame. Before the first Update, both
             // states are the default.
             currentGamePadState = GamePad.GetState(PlayerIndex.One);
+            // The desktop has no Back button: Escape stands for it.
+            lastKeyboardState = currentKeyboardState;
+            currentKeyboardState = Keyboard.GetState();
 
             #endregion
 
@@ -181,7 +186,8 @@ namespace MelraRel.WP7.GameFramework.Input
         public bool IsNewButtonPress(Buttons button)
         {
             return (currentGamePadState.IsButtonDown(button) &&
-                lastGamePadState.IsButtonUp(button));
+                lastGamePadState.IsButtonUp(button)) ||
+                (button == Buttons.Back && currentKeyboardState.IsKeyDown(Keys.Escape) && lastKeyboardState.IsKeyUp(Keys.Escape));
         }
 
         public void Clear()

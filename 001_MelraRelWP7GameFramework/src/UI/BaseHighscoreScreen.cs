@@ -1188,11 +1188,11 @@ namespace MelraRel.WP7.GameFramework.UI
                 case "24H":
                     CreateScoresControllerIfNeeded();
                     // The first page: 11 scores starting at offset 0.
-                    scoresController.LoadScores(scoresController.Last24hTimeSearchList, new Range(0, 11), selectedMode.ModeNo);
+                    scoresController.LoadScores(scoresController.Last24hTimeSearchList, new Scoreloop.CoreSocial.API.Range(0, 11), selectedMode.ModeNo);
                     break;
                 case "History":
                     CreateScoresControllerIfNeeded();
-                    scoresController.LoadScores(scoresController.GlobalSearchList, new Range(0, 11), selectedMode.ModeNo);
+                    scoresController.LoadScores(scoresController.GlobalSearchList, new Scoreloop.CoreSocial.API.Range(0, 11), selectedMode.ModeNo);
                     break;
 
             }

@@ -8,6 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using MelraRel.WP7.GameFramework.Interface;
+using IDrawable = MelraRel.WP7.GameFramework.Interface.IDrawable;
+using IUpdateable = MelraRel.WP7.GameFramework.Interface.IUpdateable;
 using MelraRel.WP7.GameFramework.Input;
 
 namespace MelraRel.WP7.GameFramework.UI

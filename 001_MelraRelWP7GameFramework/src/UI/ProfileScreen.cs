@@ -187,7 +187,7 @@ namespace MelraRel.WP7.GameFramework.UI
                 // Get the local leaderboard
                 this.scoresController.LoadScores(
                 this.scoresController.Last24hTimeSearchList,
-                    new Range(
+                    new Scoreloop.CoreSocial.API.Range(
                         0,
                         11),
                         1);

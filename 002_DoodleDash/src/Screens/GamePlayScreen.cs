@@ -8,6 +8,7 @@ using DoodleDash.Sprites;
 using MelraRel.WP7.GameFramework;
 using MelraRel.WP7.GameFramework.UI;
 using MelraRel.WP7.GameFramework.UI.Control;
+using Background = DoodleDash.Sprites.Background;
 
 namespace DoodleDash.Screens
 {
@@ -551,7 +552,7 @@ namespace DoodleDash.Screens
                                     Position = new Vector2(253, 250),
                                     TransitionOnTime = TimeSpan.FromMilliseconds(1000),
                                     TransitionOffTime = TimeSpan.FromMilliseconds(1000),
-                                    Animation = MessageAnimation.Zoom
+                                    Animation = MessageAnimation.Breath
                                 });
                             }
 
@@ -1542,7 +1543,7 @@ namespace DoodleDash.Screens
             // the first hit counts for the frame. A hit records that piece's height and name,
             // marks the doodle as on ground, and re-arms the jump through "ObsTerrian". It also
             // clears "JumpIng" so that WillLeaveTerrian can fire again after the next step off.
-            if (doodle.DetectCollision(terrian1, ref collisionPositions))
+            if (doodle.DetectCollision(terrian1, out collisionPositions))
             {
                 //添加对doodle的阻挡，以及记录其所在terrian的高度
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian1.Height);
@@ -1563,7 +1564,7 @@ namespace DoodleDash.Screens
                 // check.
                 ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian2, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian2, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian2.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian2");
@@ -1576,7 +1577,7 @@ namespace DoodleDash.Screens
                 }
                 ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian3, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian3, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian3.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian3");
@@ -1589,7 +1590,7 @@ namespace DoodleDash.Screens
                 }
                 ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian4, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian4, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian4.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian4");
@@ -1602,7 +1603,7 @@ namespace DoodleDash.Screens
                 }
                 ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian5, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian5, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian5.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian5");
@@ -1615,7 +1616,7 @@ namespace DoodleDash.Screens
                 }
                 ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian6, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian6, out collisionPositions))
             {
                StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian6.Height);
                StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian6");
@@ -1628,7 +1629,7 @@ namespace DoodleDash.Screens
                 }
                ObsDetectCollision();
             }
-            else if (doodle.DetectCollision(terrian8, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian8, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian8.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian8");
@@ -1640,7 +1641,7 @@ namespace DoodleDash.Screens
                     doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
                 }
             }
-            else if (doodle.DetectCollision(terrian9, ref collisionPositions))
+            else if (doodle.DetectCollision(terrian9, out collisionPositions))
             {
                 StateManager.Current.SetState<int>("DoodleTerrianHigh", terrian9.Height);
                 StateManager.Current.SetState<string>("WillLeaveTerrianName", "terrian9");
@@ -1727,7 +1728,7 @@ namespace DoodleDash.Screens
                 // Overlap with a life pickup sets a latch, and the life is counted on the first
                 // frame without overlap. A pickup that overlaps for several frames therefore adds
                 // exactly one life.
-                if (doodle.DetectCollision(lifes, ref collisionPositions, true))
+                if (doodle.DetectCollision(lifes, out collisionPositions, true))
                 {
                     AudioManager.Current.PlaySoundEffect("GetLife", false);
                     hasGetLife = true;
@@ -1750,7 +1751,7 @@ namespace DoodleDash.Screens
 
                 int getStarNum= StateManager.Current.GetState<int>("GetStarNum");
 
-                if (doodle.DetectCollision(star, ref collisionPositions, true))
+                if (doodle.DetectCollision(star, out collisionPositions, true))
                 {
                     AudioManager.Current.PlaySoundEffect("GetStar", false);
                     hasGetStar = true;
@@ -2082,7 +2083,7 @@ namespace DoodleDash.Screens
         /// </summary>
         private void ObsDetectCollision()
         {
-            if (doodle.DetectCollision(obstructions, ref collisionPositions, true))
+            if (doodle.DetectCollision(obstructions, out collisionPositions, true))
             {
                 if (StateManager.Current.GetState<bool>("DoodleWudi"))
                 {
@@ -2131,7 +2132,7 @@ namespace DoodleDash.Screens
                     hasObstruct = false;
                 }
             }
-            if (doodle.DetectCollision(obstructions2, ref collisionPositions, true))
+            if (doodle.DetectCollision(obstructions2, out collisionPositions, true))
             {
                 if (StateManager.Current.GetState<bool>("DoodleWudi"))
                 {
@@ -2173,7 +2174,7 @@ namespace DoodleDash.Screens
                     hasObstruct = false;
                 }
             }
-            if (doodle.DetectCollision(obstructions1, ref collisionPositions, true))
+            if (doodle.DetectCollision(obstructions1, out collisionPositions, true))
             {
                 if (StateManager.Current.GetState<bool>("DoodleWudi"))
                 {

@@ -101,7 +101,7 @@ namespace DoodleDash.Screens
 			this.input_name.Width = 150;
 			this.input_name.Height = 40;
 			this.input_name.PaddingLeft = 10;
-			this.input_name.Alignment = AlignmentType.Middle;
+			this.input_name.Alignment = AlignmentType.Center;
 			this.input_name.Position = new Vector2(353f, 217f);
 			this.input_name.Text = this.current.Nickname;
 			this.input_name.TextChanged += new EventHandler<TextChangeEventArgs>(this.input_name_TextChanged);

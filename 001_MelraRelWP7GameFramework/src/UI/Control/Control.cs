@@ -2,6 +2,7 @@ using System;
 using System.IO.IsolatedStorage;
 using System.Security.Cryptography;
 using MelraRel.WP7.GameFramework.Interface;
+using IDrawable = MelraRel.WP7.GameFramework.Interface.IDrawable;
 using MelraRel.WP7.GameFramework.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using MelraRel.WP7.GameFramework.Core;
 using MelraRel.WP7.GameFramework.Interface;
+using IUpdateable = MelraRel.WP7.GameFramework.Interface.IUpdateable;
 
 namespace MelraRel.WP7.GameFramework.UI.Control
 {

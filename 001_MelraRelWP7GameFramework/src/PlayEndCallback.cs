@@ -1,0 +1,7 @@
+namespace MelraRel.WP7.GameFramework
+{
+    /// <summary>
+    /// Called when a counted sound has played its count.
+    /// </summary>
+    public delegate void PlayEndCallback(string key);
+}

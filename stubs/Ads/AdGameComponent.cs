@@ -1,0 +1,81 @@
+// Stand-in for the phone's ad SDK (Microsoft.Advertising, Microsoft.Advertising.Mobile.Xna).
+// It serves no ads: a visible banner draws as a plain blank box at its DisplayRectangle.
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Advertising;
+
+namespace Microsoft.Advertising
+{
+    public class AdErrorEventArgs : EventArgs
+    {
+        public Exception Error { get; set; }
+    }
+}
+
+namespace Microsoft.Advertising.Mobile.Xna
+{
+    public class DrawableAd
+    {
+        public string AdUnitId { get; internal set; }
+        public bool AutoRefreshEnabled { get; internal set; }
+        public Color BorderColor { get; set; }
+        public bool BorderEnabled { get; set; }
+        public Rectangle DisplayRectangle { get; set; }
+        public bool DropShadowEnabled { get; set; }
+        public double LocationLatitude { get; set; }
+        public double LocationLongitude { get; set; }
+        public bool Visible { get; set; } = true;
+        public event EventHandler<AdErrorEventArgs> ErrorOccurred;
+    }
+
+    public class AdGameComponent : DrawableGameComponent
+    {
+        private readonly List<DrawableAd> ads = new List<DrawableAd>();
+        private SpriteBatch spriteBatch;
+        private Texture2D blank;
+
+        public static AdGameComponent Current { get; private set; }
+
+        public string ApplicationId { get; }
+
+        public IReadOnlyList<DrawableAd> Ads { get { return ads; } }
+
+        private AdGameComponent(Game game, string applicationId) : base(game)
+        {
+            ApplicationId = applicationId;
+            DrawOrder = int.MaxValue;
+        }
+
+        public static void Initialize(Game game, string applicationId)
+        {
+            if (Current == null || Current.Game != game) Current = new AdGameComponent(game, applicationId);
+        }
+
+        public DrawableAd CreateAd(string adUnitId, Rectangle displayRectangle, bool autoRefreshEnabled)
+        {
+            var ad = new DrawableAd { AdUnitId = adUnitId, DisplayRectangle = displayRectangle, AutoRefreshEnabled = autoRefreshEnabled };
+            ads.Add(ad);
+            return ad;
+        }
+
+        public void RemoveAll() { ads.Clear(); }
+
+        public override void Draw(GameTime gameTime)
+        {
+            spriteBatch ??= new SpriteBatch(GraphicsDevice);
+            if (blank == null)
+            {
+                blank = new Texture2D(GraphicsDevice, 1, 1);
+                blank.SetData(new[] { Color.White });
+            }
+            spriteBatch.Begin();
+            foreach (DrawableAd ad in ads)
+            {
+                if (ad.Visible) spriteBatch.Draw(blank, ad.DisplayRectangle, Color.LightGray);
+            }
+            spriteBatch.End();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+// Stand-in for ExifLib (not served by NuGet): reads a JPEG's EXIF orientation, handing the reading
+// on to the MetadataExtractor package. The stream is left at its start for the caller's decode.
+using System.IO;
+using System.Linq;
+using MetadataExtractor;
+using MetadataExtractor.Formats.Exif;
+using MetadataExtractor.Formats.Jpeg;
+
+namespace ExifLib
+{
+    public enum ExifOrientation
+    {
+        Undefined = 0,
+        TopLeft = 1,
+        TopRight = 6,
+        BottomRight = 3,
+        BottomLeft = 8
+    }
+
+    public class JpegInfo
+    {
+        public string FileName { get; set; }
+        public ExifOrientation Orientation { get; set; }
+    }
+
+    public static class ExifReader
+    {
+        public static JpegInfo ReadJpeg(Stream stream, string fileName)
+        {
+            long start = stream.Position;
+            var info = new JpegInfo { FileName = fileName };
+            var exif = JpegMetadataReader.ReadMetadata(stream).OfType<ExifIfd0Directory>().FirstOrDefault();
+            if (exif != null && exif.TryGetInt32(ExifDirectoryBase.TagOrientation, out int orientation))
+            {
+                info.Orientation = (ExifOrientation)orientation;
+            }
+            stream.Position = start;
+            return info;
+        }
+    }
+}
