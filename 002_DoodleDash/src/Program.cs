@@ -18,6 +18,7 @@ namespace DoodleDash
             {
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
+                game.Components.Add(new TouchScreen(game));
                 PhoneApplicationService phone = PhoneApplicationService.Current;
                 game.Activated += (sender, e) => phone.RaiseActivated();
                 game.Deactivated += (sender, e) => phone.RaiseDeactivated();
