@@ -9,6 +9,7 @@ using MelraRel.WP7.GameFramework.Input;
 using MelraRel.WP7.GameFramework.UI;
 using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Tests
 {
@@ -20,6 +21,17 @@ namespace Tests
     {
         public DoodleDashGame Game { get; }
         public string SettingsDir { get; }
+        /// <summary>What the game and the phone stand-ins wrote on the console.</summary>
+        public StringWriter Output { get; } = new StringWriter();
+        private readonly TextWriter console = Console.Out;
+
+        /// <summary>The recommended-games server stand-in, reached through http_proxy as the README's start does.</summary>
+        public static readonly Stubs.Recommend.RecommendServer RecommendServer = new Stubs.Recommend.RecommendServer(0);
+
+        static GameHarness()
+        {
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + RecommendServer.Port);
+        }
 
         public GameHarness(bool activated = false, string settingsDir = null)
         {
@@ -31,15 +43,29 @@ namespace Tests
             SettingsDir = settingsDir ?? Directory.CreateTempSubdirectory("doodledash-test").FullName;
             Environment.SetEnvironmentVariable("DOODLEDASH_SETTINGS_DIR", SettingsDir);
             IsolatedStorageSettings.ApplicationSettings.Reload();
+            // The framework keeps its two blend states for the life of the process; each game here has its own device.
+            MelraRel.WP7.GameFramework.Helper.blendAlpha = MelraRel.WP7.GameFramework.Helper.blendColor = null;
+            Console.SetOut(Output);
             Game = new DoodleDashGame();
             if (activated) PhoneApplicationService.Current.RaiseActivated();
             else PhoneApplicationService.Current.RaiseLaunching();
             Frames(1);
         }
 
+        // MonoGame's loop runs the work other threads hand to the game thread (textures made in
+        // web and service callbacks) after each frame; RunOneFrame alone does not.
+        private static readonly MethodInfo runQueued = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+
         public void Frames(int count)
         {
-            for (int i = 0; i < count; i++) Game.RunOneFrame();
+            for (int i = 0; i < count; i++) Frame();
+        }
+
+        private void Frame()
+        {
+            Game.RunOneFrame();
+            runQueued.Invoke(null, null);
         }
 
         /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
@@ -48,7 +74,7 @@ namespace Tests
             for (int i = 0; i < maxFrames; i++)
             {
                 if (condition()) return;
-                Game.RunOneFrame();
+                Frame();
             }
             throw new TimeoutException("The game did not get there in " + maxFrames + " frames.");
         }
@@ -69,11 +95,45 @@ namespace Tests
         /// <summary>A tap on the topmost screen, as the touch panel hands it on.</summary>
         public void Tap(Vector2 position)
         {
-            GameScreen top = Game.Screens.FocusScreen;
-            top.CheckInput(position, InputType.Pressed, 1, out bool cancel);
+            Touch(position, InputType.Pressed);
+            Touch(position, InputType.Released);
+        }
+
+        /// <summary>A tap on the middle of an element that the owner keeps in a field.</summary>
+        public void TapOn(object owner, string field)
+        {
+            Tap(Field<MelraRel.WP7.GameFramework.Element>(owner, field).Bounds.Center.ToVector2());
+        }
+
+        /// <summary>A private field of a screen or sprite.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (field != null) return (T)field.GetValue(owner);
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        private static readonly MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
+            new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) });
+
+        /// <summary>One touch event handed to the touch panel, as the phone's screen did, then a frame.</summary>
+        public void Touch(Vector2 position, InputType type)
+        {
+            TouchLocationState state = type == InputType.Pressed ? TouchLocationState.Pressed
+                : type == InputType.Moved ? TouchLocationState.Moved : TouchLocationState.Released;
+            addTouch.Invoke(null, new object[] { 1, state, position });
             Frames(1);
-            top.CheckInput(position, InputType.Released, 1, out cancel);
-            Frames(1);
+        }
+
+        /// <summary>A finger drawn from one point to another in steps.</summary>
+        public void Drag(Vector2 from, Vector2 to)
+        {
+            Touch(from, InputType.Pressed);
+            for (int step = 1; step <= 5; step++) Touch(Vector2.Lerp(from, to, step / 5f), InputType.Moved);
+            Touch(to, InputType.Released);
         }
 
         /// <summary>The phone's Back key on the topmost screen.</summary>
@@ -85,7 +145,11 @@ namespace Tests
 
         public void Dispose()
         {
+            Console.SetOut(console);
             Game.Dispose();
+            // MonoGame shuts its sound system down with a game but still takes it for initialised.
+            FieldInfo soundSystem = typeof(Microsoft.Xna.Framework.Audio.SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            soundSystem.SetValue(null, Enum.ToObject(soundSystem.FieldType, 0));
         }
     }
 }

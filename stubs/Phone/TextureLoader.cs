@@ -1,9 +1,8 @@
 // Stand-in for the phone-only Texture2D.FromStream(GraphicsDevice, Stream, width, height, zoom):
 // zoom false fits the picture inside width x height keeping its proportions, true fills it.
+// The scaling is done on the pixels, so it works from any thread, as the callers need.
 using System;
 using System.IO;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
@@ -22,17 +21,18 @@ namespace Microsoft.Xna.Framework.Graphics
                         targetWidth = Math.Max(1, (int)(source.Width * scale));
                         targetHeight = Math.Max(1, (int)(source.Height * scale));
                     }
-                    var target = new RenderTarget2D(graphicsDevice, targetWidth, targetHeight);
-                    var previous = graphicsDevice.GetRenderTargets();
-                    graphicsDevice.SetRenderTarget(target);
-                    graphicsDevice.Clear(Color.Transparent);
-                    using (var batch = new SpriteBatch(graphicsDevice))
+                    Color[] pixels = new Color[source.Width * source.Height];
+                    source.GetData(pixels);
+                    Color[] scaled = new Color[targetWidth * targetHeight];
+                    for (int y = 0; y < targetHeight; y++)
                     {
-                        batch.Begin();
-                        batch.Draw(source, new Rectangle(0, 0, targetWidth, targetHeight), Color.White);
-                        batch.End();
+                        for (int x = 0; x < targetWidth; x++)
+                        {
+                            scaled[y * targetWidth + x] = pixels[y * source.Height / targetHeight * source.Width + x * source.Width / targetWidth];
+                        }
                     }
-                    graphicsDevice.SetRenderTargets(previous);
+                    var target = new Texture2D(graphicsDevice, targetWidth, targetHeight);
+                    target.SetData(scaled);
                     return target;
                 }
             }
