@@ -1,9 +1,12 @@
-using System.Linq;
+using System.IO;
 using DoodleDash;
 using DoodleDash.Screens;
 using MelraRel.RoundyDash.Screens;
 using MelraRel.WP7.GameFramework;
 using MelraRel.WP7.GameFramework.Input;
+using MelraRel.WP7.GameFramework.UI;
+using MelraRel.WP7.GameFramework.UI.Control;
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -32,19 +35,161 @@ namespace Tests
             return play;
         }
 
+        /// <summary>Runs until the last life is lost and the game-over screen is up.</summary>
+        internal static GameOverScreen RunToGameOver(GameHarness harness)
+        {
+            StartRun(harness);
+            harness.Until(() => harness.Game.Screens.FocusScreen is GameOverScreen, 4000);
+            return harness.WaitFor<GameOverScreen>();
+        }
+
         [Fact]
-        public void ARunCountsTheDistanceUntilTheLastLifeIsLostThenSavesItAndShowsTheGameOverScreen()
+        public void ARunCountsTheDistanceSpeedsUpPassesTheRecordAndEndsSavedOnTheGameOverScreen()
         {
             using (var harness = new GameHarness())
             {
-                StartRun(harness);
-                harness.Until(() => State<float>("Journey") > 100);
-                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
-                harness.Until(() => harness.Game.Screens.FocusScreen is GameOverScreen, 4000);
+                GameMode mode = harness.Game.GameModes[0];
+                Leaderboard.Current.Save(new GameData { Mode = mode, Nickname = "Old", Score = 5 });
+                GamePlayScreen play = StartRun(harness);
 
-                GameData saved = Leaderboard.Current.GetLatest(harness.Game.GameModes[0]);
+                harness.Until(() => State<float>("Journey") > 60);
+                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
+                Assert.True(HasRecordTip(play));
+                Assert.Equal((int)(State<float>("Journey") / 10), GameHarness.Field<ImageNumbers>(play, "imageNum").Numbers);
+
+                StateManager.Current.SetState<float>("Journey", 1995f);
+                harness.Until(() => State<Vector2>("Speed").X > 360);
+                Assert.Equal(380f, State<Vector2>("Speed").X);
+
+                harness.Until(() => harness.Game.Screens.FocusScreen is GameOverScreen, 4000);
+                GameData saved = Leaderboard.Current.GetLatest(mode);
                 Assert.Equal((int)(State<float>("Journey") / 10), (int)saved.Score);
-                Assert.Equal("Player1", saved.Nickname);
+                Assert.Equal("Old", saved.Nickname);
+                Assert.Equal(2, Leaderboard.Current.GetList(mode).Count);
+            }
+        }
+
+        private static bool HasRecordTip(GamePlayScreen play)
+        {
+            foreach (Layer layer in play.Layers)
+            {
+                if (layer.HasChild("newrecordtip")) return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void ThePauseButtonOrBackPausesTheRunWhichResumesWhereItStoppedOrLeavesForTheMenu()
+        {
+            using (var harness = new GameHarness())
+            {
+                GamePlayScreen play = StartRun(harness);
+                harness.TapOn(play, "Btn_Pause");
+                GamePauseScreen pause = harness.WaitFor<GamePauseScreen>();
+                Assert.Equal(GameState.Pause, State<GameState>("GameState"));
+                float journey = State<float>("Journey");
+                Vector2 doodle = State<Vector2>("DoodlePosition");
+                harness.Frames(10);
+                Assert.Equal(journey, State<float>("Journey"));
+                Assert.Equal(doodle, State<Vector2>("DoodlePosition"));
+                Assert.Contains(play, harness.Game.Screens.GetScreens());
+
+                harness.TapOn(pause, "button_play");
+                Assert.Same(play, harness.Game.Screens.FocusScreen);
+                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
+                harness.Until(() => State<float>("Journey") > journey);
+
+                harness.Back();
+                pause = harness.WaitFor<GamePauseScreen>();
+                harness.Back();
+                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
+
+                harness.Back();
+                pause = harness.WaitFor<GamePauseScreen>();
+                harness.TapOn(pause, "button_menu");
+                harness.WaitFor<MenuScreen>();
+                Assert.Null(harness.Screen<GamePlayScreen>());
+            }
+        }
+
+        [Fact]
+        public void TheGameOverScreenShowsTheRunAndTheBestTakesATypedNameAndStartsAgain()
+        {
+            using (var harness = new GameHarness())
+            {
+                GameOverScreen over = RunToGameOver(harness);
+                GameMode mode = harness.Game.GameModes[0];
+                int score = (int)Leaderboard.Current.GetLatest(mode).Score;
+                Assert.Equal(score, GameHarness.Field<ImageNumbers>(over, "currentScoreNum").Numbers);
+                Assert.Equal(score, GameHarness.Field<ImageNumbers>(over, "highScoreNum").Numbers);
+                Assert.True(GameHarness.Field<Label>(over, "NewRecord").Visible);
+
+                TextReader keyboard = System.Console.In;
+                try
+                {
+                    System.Console.SetIn(new StringReader("Runner_12345\n"));
+                    harness.TapOn(over, "input_name");
+                    harness.Until(() => Leaderboard.Current.GetLatest(mode).Nickname == "Runner_123");
+                    Assert.Contains("[keyboard]", harness.Output.ToString());
+
+                    System.Console.SetIn(new StringReader("bad!name\n"));
+                    harness.TapOn(over, "input_name");
+                    harness.Frames(10);
+                    Assert.Equal("Runner_123", Leaderboard.Current.GetLatest(mode).Nickname);
+                }
+                finally
+                {
+                    System.Console.SetIn(keyboard);
+                }
+
+                harness.TapOn(over, "button_retry");
+                harness.WaitFor<GamePlayScreen>();
+                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
+                Assert.Equal(3, State<int>("Lifes"));
+            }
+        }
+
+        [Fact]
+        public void BackOnTheGameOverScreenReturnsToTheMenu()
+        {
+            using (var harness = new GameHarness())
+            {
+                RunToGameOver(harness);
+                harness.Back();
+                harness.WaitFor<MenuScreen>();
+            }
+        }
+
+        [Fact]
+        public void LeavingPausesAndSavesTheRunAndComingBackRestoresItPaused()
+        {
+            string settings;
+            float journey;
+            Vector2 doodle;
+            using (var harness = new GameHarness())
+            {
+                StartRun(harness);
+                harness.Until(() => State<float>("Journey") > 50);
+                PhoneApplicationService.Current.RaiseDeactivated();
+                Assert.Equal(GameState.Pause, State<GameState>("GameState"));
+                Assert.Equal("GamePlayScreen", State<string>("FocusScreen"));
+                PhoneApplicationService.Current.RaiseActivated();
+                harness.WaitFor<GamePauseScreen>();
+                PhoneApplicationService.Current.RaiseDeactivated();
+                Assert.Equal("GamePauseScreen", State<string>("FocusScreen"));
+                journey = State<float>("Journey");
+                doodle = State<Vector2>("DoodlePosition");
+                settings = harness.SettingsDir;
+            }
+            using (var harness = new GameHarness(activated: true, settingsDir: settings))
+            {
+                Assert.IsType<SplashScreen>(harness.Game.Screens.FocusScreen);
+                GamePauseScreen pause = harness.WaitFor<GamePauseScreen>();
+                Assert.NotNull(harness.Screen<GamePlayScreen>());
+                Assert.Equal(journey, State<float>("Journey"));
+                Assert.Equal(doodle, State<Vector2>("DoodlePosition"));
+                harness.TapOn(pause, "button_play");
+                harness.Until(() => State<float>("Journey") > journey);
             }
         }
     }
