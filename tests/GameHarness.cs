@@ -35,6 +35,8 @@ namespace Tests
 
         public GameHarness(bool activated = false, string settingsDir = null)
         {
+            // As in the game, web and service callbacks come on the thread pool, not through the test runner.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
             // The phone's events live as long as the process: drop the handlers of earlier games.
             foreach (string name in new[] { "Launching", "Activated", "Deactivated", "Closing" })
             {
@@ -145,6 +147,8 @@ namespace Tests
 
         public void Dispose()
         {
+            // Web and service callbacks still under way hand the game their textures in the frames that follow.
+            Frames(15);
             Console.SetOut(console);
             Game.Dispose();
             // MonoGame shuts its sound system down with a game but still takes it for initialised.
