@@ -33,7 +33,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + RecommendServer.Port);
         }
 
-        public GameHarness(bool activated = false, string settingsDir = null)
+        public GameHarness(bool activated = false, string settingsDir = null, Action<DoodleDashGame> setup = null)
         {
             // As in the game, web and service callbacks come on the thread pool, not through the test runner.
             System.Threading.SynchronizationContext.SetSynchronizationContext(null);
@@ -49,6 +49,7 @@ namespace Tests
             MelraRel.WP7.GameFramework.Helper.blendAlpha = MelraRel.WP7.GameFramework.Helper.blendColor = null;
             Console.SetOut(Output);
             Game = new DoodleDashGame();
+            setup?.Invoke(Game);
             if (activated) PhoneApplicationService.Current.RaiseActivated();
             else PhoneApplicationService.Current.RaiseLaunching();
             Frames(1);
