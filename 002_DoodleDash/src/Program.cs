@@ -16,6 +16,9 @@ namespace DoodleDash
         {
             using (var game = new DoodleDashGame())
             {
+                // The phone's screen is a window here, so that it can turn to portrait (480x800)
+                // for the highscore screen and back, as the phone did.
+                game.Graphics.IsFullScreen = false;
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
                 game.Components.Add(new TouchScreen(game));
