@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using DoodleDash.Screens;
 using MelraRel.RoundyDash.Screens;
 using MelraRel.WP7.GameFramework.UI.Control;
@@ -53,6 +54,14 @@ namespace Tests
                 Assert.Same(highBanner, AdGameComponent.Current.Ads.Single());
                 Assert.Equal(new Rectangle(0, 720, 480, 80), highBanner.DisplayRectangle);
                 Assert.True(highBanner.Visible);
+
+                // The stand-in has no ad to serve and says so: the game asks again 30 s later.
+                harness.Frames(1);
+                Assert.Same(highBanner, harness.Game.BannerAd);
+                typeof(MelraRel.WP7.GameFramework.AEGame).GetField("timespanSinceLastAdRetry", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(harness.Game, 0.1);
+                harness.Until(() => harness.Game.BannerAd != highBanner, 30);
+                Assert.Equal(highBanner.DisplayRectangle, harness.Game.BannerAd.DisplayRectangle);
+                Assert.Same(harness.Game.BannerAd, AdGameComponent.Current.Ads.Single());
             }
         }
     }

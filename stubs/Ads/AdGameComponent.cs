@@ -1,5 +1,6 @@
 // Stand-in for the phone's ad SDK (Microsoft.Advertising, Microsoft.Advertising.Mobile.Xna).
-// It serves no ads: a visible banner draws as a plain blank box at its DisplayRectangle.
+// It serves no ads: a visible banner draws as a plain blank box at its DisplayRectangle, and on
+// the next update each new banner reports the error the service gave when it had no ad.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -28,6 +29,13 @@ namespace Microsoft.Advertising.Mobile.Xna
         public double LocationLongitude { get; set; }
         public bool Visible { get; set; } = true;
         public event EventHandler<AdErrorEventArgs> ErrorOccurred;
+        internal bool ErrorReported { get; private set; }
+
+        internal void ReportNoAd()
+        {
+            ErrorReported = true;
+            ErrorOccurred?.Invoke(this, new AdErrorEventArgs { Error = new Exception("No ad available.") });
+        }
     }
 
     public class AdGameComponent : DrawableGameComponent
@@ -61,6 +69,14 @@ namespace Microsoft.Advertising.Mobile.Xna
         }
 
         public void RemoveAll() { ads.Clear(); }
+
+        public override void Update(GameTime gameTime)
+        {
+            foreach (DrawableAd ad in ads.ToArray())
+            {
+                if (!ad.ErrorReported) ad.ReportNoAd();
+            }
+        }
 
         public override void Draw(GameTime gameTime)
         {
