@@ -65,8 +65,8 @@ namespace MelraRel.WP7.GameFramework.UI
                 screen = screens.FirstOrDefault(s => s.Name == name);
                 if (screen == null) return;
                 screens.Remove(screen);
+                initialized.Remove(screen);
             }
-            initialized.Remove(screen);
             screen.UnloadContent();
         }
 
@@ -80,7 +80,9 @@ namespace MelraRel.WP7.GameFramework.UI
         {
             foreach (GameScreen screen in GetScreens())
             {
-                if (initialized.Add(screen))
+                bool added;
+                lock (screens) { added = initialized.Add(screen); }
+                if (added)
                 {
                     screen.Initialize();
                 }
@@ -92,7 +94,8 @@ namespace MelraRel.WP7.GameFramework.UI
                 screen.ScreenState = screen == top ? ScreenState.Active : ScreenState.Hidden;
                 screen.Update(gameTime.ElapsedGameTime, gameTime.TotalGameTime);
             }
-            if (top != null && Count > 0 && GetScreens().Contains(top))
+            // A screen that left during the updates takes no input.
+            if (top != null && GetScreens().Contains(top))
             {
                 top.HandleInput(InputState.Current);
             }
@@ -101,7 +104,9 @@ namespace MelraRel.WP7.GameFramework.UI
 
         public override void Draw(GameTime gameTime)
         {
-            foreach (GameScreen screen in GetScreens().Where(s => initialized.Contains(s)))
+            GameScreen[] drawn;
+            lock (screens) { drawn = screens.Where(s => initialized.Contains(s)).OrderBy(s => s.ZIndex).ToArray(); }
+            foreach (GameScreen screen in drawn)
             {
                 screen.Draw(spriteBatch, gameTime.ElapsedGameTime, gameTime.TotalGameTime);
             }
