@@ -49,6 +49,9 @@ namespace Tests
             MelraRel.WP7.GameFramework.Helper.blendAlpha = MelraRel.WP7.GameFramework.Helper.blendColor = null;
             Console.SetOut(Output);
             Game = new DoodleDashGame();
+            // As the start does: the mouse's touches and gestures reach the touch panel.
+            TouchPanel.EnableMouseTouchPoint = true;
+            TouchPanel.EnableMouseGestures = true;
             setup?.Invoke(Game);
             if (activated) PhoneApplicationService.Current.RaiseActivated();
             else PhoneApplicationService.Current.RaiseLaunching();
@@ -119,15 +122,12 @@ namespace Tests
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
-        private static readonly MethodInfo addTouch = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static,
-            new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) });
-
         /// <summary>One touch event handed to the touch panel, as the phone's screen did, then a frame.</summary>
         public void Touch(Vector2 position, InputType type)
         {
             TouchLocationState state = type == InputType.Pressed ? TouchLocationState.Pressed
                 : type == InputType.Moved ? TouchLocationState.Moved : TouchLocationState.Released;
-            addTouch.Invoke(null, new object[] { 1, state, position });
+            TouchScreen.Touch(state, position);
             Frames(1);
         }
 

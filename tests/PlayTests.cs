@@ -136,6 +136,13 @@ namespace Tests
                     harness.TapOn(over, "input_name");
                     harness.Frames(10);
                     Assert.Equal("Runner_123", Leaderboard.Current.GetLatest(mode).Nickname);
+
+                    // The end of input is the keyboard cancelled: the name stays.
+                    System.Console.SetIn(new StringReader(string.Empty));
+                    harness.TapOn(over, "input_name");
+                    harness.Frames(10);
+                    Assert.Equal("Runner_12345", GameHarness.Field<InputBox>(over, "input_name").Text);
+                    Assert.Equal("Runner_123", Leaderboard.Current.GetLatest(mode).Nickname);
                 }
                 finally
                 {

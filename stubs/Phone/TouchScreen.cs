@@ -21,15 +21,16 @@ namespace Microsoft.Phone.Shell
         {
             MouseState mouse = Mouse.GetState();
             bool down = mouse.LeftButton == ButtonState.Pressed, wasDown = last.LeftButton == ButtonState.Pressed;
-            if (down && !wasDown) Touch(TouchLocationState.Pressed, mouse);
-            else if (down && mouse.Position != last.Position) Touch(TouchLocationState.Moved, mouse);
-            else if (!down && wasDown) Touch(TouchLocationState.Released, mouse);
+            if (down && !wasDown) Touch(TouchLocationState.Pressed, mouse.Position.ToVector2());
+            else if (down && mouse.Position != last.Position) Touch(TouchLocationState.Moved, mouse.Position.ToVector2());
+            else if (!down && wasDown) Touch(TouchLocationState.Released, mouse.Position.ToVector2());
             last = mouse;
         }
 
-        private static void Touch(TouchLocationState state, MouseState mouse)
+        /// <summary>Hands one event of touch 1 on to the touch panel.</summary>
+        internal static void Touch(TouchLocationState state, Vector2 position)
         {
-            addEvent.Invoke(null, new object[] { 1, state, mouse.Position.ToVector2(), true });
+            addEvent.Invoke(null, new object[] { 1, state, position, true });
         }
     }
 }
