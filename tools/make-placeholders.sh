@@ -26,7 +26,7 @@ pic $T/xin1.png 40x40
 pic $T/xin.png 30x30
 pic $T/taptojump.png 300x60
 pic $T/holdtojump.png 300x60
-pic $T/bg_pause.png 400x300
+pic $T/bg_pause.png 800x480
 for f in btn_laba btn_laba_on; do pic $T/$f.png 90x90; done
 for f in btn_play btn_play_on btn_manu btn_manu_on btn_again btn_again_on; do pic $T/$f.png 120x80; done
 for f in btn_pause btn_pause_on; do pic $T/$f.png 70x70; done
