@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Microsoft.Xna.Framework.Graphics;
 using Scoreloop.CoreSocial.API.Model;
 
-
 namespace Scoreloop.CoreSocial { internal static class Placeholder { } }
 namespace Scoreloop.CoreSocial.SCFramework { internal static class Placeholder { } }
 namespace Scoreloop.CoreSocial.UI { internal static class Placeholder { } }
@@ -75,14 +74,14 @@ namespace Scoreloop.CoreSocial.API.Model
         internal static readonly List<User> Users = new List<User>();
         internal static readonly List<Score> Scores = new List<Score>();
 
-        /// <summary>That mode's scores of the list, best first, ranked from 1.</summary>
+        /// <summary>That mode's scores of the list, best first, each answered with its rank from 1.</summary>
         internal static List<Score> Ranked(SearchList list, int mode)
         {
             DateTime now = DateTime.UtcNow;
-            var ranked = Scores.Where(s => s.Mode == mode && (list.Within == null || now - s.CreatedAt <= list.Within))
-                .OrderByDescending(s => s.Result).ThenBy(s => s.CreatedAt).ToList();
-            for (int i = 0; i < ranked.Count; i++) ranked[i].Rank = i + 1;
-            return ranked;
+            return Scores.Where(s => s.Mode == mode && (list.Within == null || now - s.CreatedAt <= list.Within))
+                .OrderByDescending(s => s.Result).ThenBy(s => s.CreatedAt)
+                .Select((s, i) => new Score { Result = s.Result, Mode = s.Mode, User = s.User, CreatedAt = s.CreatedAt, Rank = i + 1 })
+                .ToList();
         }
     }
 }
