@@ -6,6 +6,7 @@ using MelraRel.RoundyDash.Screens;
 using MelraRel.WP7.GameFramework;
 using MelraRel.WP7.GameFramework.UI;
 using MelraRel.WP7.GameFramework.UI.Control;
+using Microsoft.Xna.Framework;
 using Scoreloop.CoreSocial.API.Model;
 using Xunit;
 
@@ -63,6 +64,14 @@ namespace Tests
                 Assert.Equal("13   " + login, Rows(high)[3]);
                 harness.TapOn(high, "button_Previous");
                 harness.Until(() => Rows(high)[2].StartsWith("1   "));
+
+                // Dragging the list up and down pages too; a tap on the own record opens its page.
+                harness.Drag(new Vector2(200, 500), new Vector2(200, 300));
+                harness.Until(() => Rows(high)[2].StartsWith("12   "));
+                harness.Drag(new Vector2(200, 300), new Vector2(200, 500));
+                harness.Until(() => Rows(high)[2].StartsWith("1   "));
+                harness.Tap(new Vector2(200, 170));
+                harness.Until(() => Rows(high)[3] == "13   " + login);
 
                 // All time: all 24 rivals are ahead of it.
                 harness.TapOn(high, "buttonHistory");

@@ -75,8 +75,23 @@ namespace Tests
             }
         }
 
+        /// <summary>Picks the picture through the chooser's photo (0) or camera (1) button; the avatar's pixels.</summary>
+        private static Color[] Choose(GameHarness harness, ProfileScreen profile, int button, string opened)
+        {
+            harness.TapOn(profile, "camareBtn");
+            TipsScreen chooser = harness.WaitFor<TipsScreen>();
+            harness.Tap(chooser.GetLayer("Layer2").Children[button].Bounds.Center.ToVector2());
+            Assert.Contains(opened, harness.Output.ToString());
+            harness.Frames(2);
+            Texture2D avatar = GameHarness.Field<Label>(profile, "headImageBtn").Background;
+            Assert.Equal(146, avatar.Width);
+            Color[] pixels = new Color[146 * 146];
+            avatar.GetData(pixels);
+            return pixels;
+        }
+
         [Fact]
-        public void APictureFromTheCameraIsTurnedUprightUploadedAndShownOnTheHighscoreScreen()
+        public void APictureFromTheLibraryOrTheCameraBecomesTheAvatarUploadedAndShownOnTheHighscoreScreen()
         {
             string photo = Path.Combine(AppContext.BaseDirectory, "data", "photo.jpg");
             Environment.SetEnvironmentVariable("DOODLEDASH_PHOTO", photo);
@@ -85,19 +100,14 @@ namespace Tests
                 using (var harness = new GameHarness())
                 {
                     ProfileScreen profile = OpenProfile(harness, out BaseHighscoreScreen high);
-                    harness.TapOn(profile, "camareBtn");
-                    TipsScreen chooser = harness.WaitFor<TipsScreen>();
-                    Element camera = chooser.GetLayer("Layer2").Children[1];
-                    harness.Tap(camera.Bounds.Center.ToVector2());
-                    Assert.Contains("[phone] camera opens", harness.Output.ToString());
-                    harness.Frames(2);
 
                     // The photo is 40x20, red on the left, blue on the right, with EXIF orientation
-                    // "right top": upright, the red half is on top.
-                    Texture2D avatar = GameHarness.Field<Label>(profile, "headImageBtn").Background;
-                    Assert.Equal(146, avatar.Width);
-                    Color[] pixels = new Color[146 * 146];
-                    avatar.GetData(pixels);
+                    // "right top". From the library it is taken as it is: blue stays on the right.
+                    Color[] pixels = Choose(harness, profile, 0, "[phone] photo library opens");
+                    Assert.True(pixels[20 * 146 + 110].B > 200 && pixels[20 * 146 + 110].R < 60);
+
+                    // From the camera it is turned upright: the red half is on top.
+                    pixels = Choose(harness, profile, 1, "[phone] camera opens");
                     Assert.True(pixels[20 * 146 + 110].R > 200 && pixels[20 * 146 + 110].B < 60);
                     Assert.True(pixels[126 * 146 + 36].B > 200 && pixels[126 * 146 + 36].R < 60);
 
