@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MelraRel.WP7.GameFramework.Input;
@@ -12,6 +13,7 @@ namespace MelraRel.WP7.GameFramework.Sprite
     /// </summary>
     public class Sprite : Element, IInputable, Interface.IDrawable, Interface.IUpdateable
     {
+        private static readonly ConditionalWeakTable<Texture2D, Color[]> pixels = new ConditionalWeakTable<Texture2D, Color[]>();
         private readonly bool preciseCollision;
         private Texture2D texture;
         private Point frameSize;
@@ -44,8 +46,13 @@ namespace MelraRel.WP7.GameFramework.Sprite
                 texture = value;
                 if (preciseCollision && texture != null)
                 {
-                    TextureData = new Color[texture.Width * texture.Height];
-                    texture.GetData(TextureData);
+                    // Sprites swap textures every frame, so each texture's pixels are read once.
+                    TextureData = pixels.GetValue(texture, t =>
+                    {
+                        Color[] data = new Color[t.Width * t.Height];
+                        t.GetData(data);
+                        return data;
+                    });
                 }
             }
         }
