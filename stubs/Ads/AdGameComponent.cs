@@ -19,8 +19,6 @@ namespace Microsoft.Advertising.Mobile.Xna
 {
     public class DrawableAd
     {
-        public string AdUnitId { get; internal set; }
-        public bool AutoRefreshEnabled { get; internal set; }
         public Color BorderColor { get; set; }
         public bool BorderEnabled { get; set; }
         public Rectangle DisplayRectangle { get; set; }
@@ -46,24 +44,21 @@ namespace Microsoft.Advertising.Mobile.Xna
 
         public static AdGameComponent Current { get; private set; }
 
-        public string ApplicationId { get; }
+        internal IReadOnlyList<DrawableAd> Ads { get { return ads; } }
 
-        public IReadOnlyList<DrawableAd> Ads { get { return ads; } }
-
-        private AdGameComponent(Game game, string applicationId) : base(game)
+        private AdGameComponent(Game game) : base(game)
         {
-            ApplicationId = applicationId;
             DrawOrder = int.MaxValue;
         }
 
         public static void Initialize(Game game, string applicationId)
         {
-            if (Current == null || Current.Game != game) Current = new AdGameComponent(game, applicationId);
+            if (Current == null || Current.Game != game) Current = new AdGameComponent(game);
         }
 
         public DrawableAd CreateAd(string adUnitId, Rectangle displayRectangle, bool autoRefreshEnabled)
         {
-            var ad = new DrawableAd { AdUnitId = adUnitId, DisplayRectangle = displayRectangle, AutoRefreshEnabled = autoRefreshEnabled };
+            var ad = new DrawableAd { DisplayRectangle = displayRectangle };
             ads.Add(ad);
             return ad;
         }

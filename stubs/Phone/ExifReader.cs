@@ -19,7 +19,6 @@ namespace ExifLib
 
     public class JpegInfo
     {
-        public string FileName { get; set; }
         public ExifOrientation Orientation { get; set; }
     }
 
@@ -28,7 +27,7 @@ namespace ExifLib
         public static JpegInfo ReadJpeg(Stream stream, string fileName)
         {
             long start = stream.Position;
-            var info = new JpegInfo { FileName = fileName };
+            var info = new JpegInfo();
             var exif = JpegMetadataReader.ReadMetadata(stream).OfType<ExifIfd0Directory>().FirstOrDefault();
             if (exif != null && exif.TryGetInt32(ExifDirectoryBase.TagOrientation, out int orientation))
             {

@@ -21,7 +21,7 @@ namespace System.IO.IsolatedStorage
             get { return applicationSettings ??= new IsolatedStorageSettings(); }
         }
 
-        public static string FilePath
+        private static string FilePath
         {
             get
             {

@@ -9,12 +9,7 @@ namespace Microsoft.Devices.Sensors
         public AccelerometerFailedException(string message) : base(message) { }
     }
 
-    public class AccelerometerReadingEventArgs : EventArgs
-    {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
-    }
+    public class AccelerometerReadingEventArgs : EventArgs { }
 
     public class Accelerometer
     {

@@ -29,10 +29,10 @@ namespace Scoreloop.CoreSocial.API.Model
     public class Score
     {
         public double Result { get; internal set; }
-        public int Mode { get; internal set; }
+        internal int Mode { get; set; }
         public int Rank { get; internal set; }
         public User User { get; internal set; }
-        public DateTime CreatedAt { get; internal set; }
+        internal DateTime CreatedAt { get; set; }
     }
 
     public class SearchList
@@ -97,7 +97,6 @@ namespace Scoreloop.CoreSocial.API
 
     public class RequestControllerEventArgs<T> : EventArgs
     {
-        public T Controller { get; internal set; }
         public RequestError Error { get; internal set; }
     }
 
@@ -146,14 +145,7 @@ namespace Scoreloop.CoreSocial.API
 
     public class ConfigurationBuilder
     {
-        public string GameName { get; private set; }
-        public string GameId { get; private set; }
-
-        public void SetGame(string name, int major, int minor, string gameId, string secret, string currency)
-        {
-            GameName = name;
-            GameId = gameId;
-        }
+        public void SetGame(string name, int major, int minor, string gameId, string secret, string currency) { }
 
         public void SetPublisher(string name, string email, string url) { }
 
@@ -172,7 +164,7 @@ namespace Scoreloop.CoreSocial.API
     }
 
     /// <summary>Signs the session in, does the request's work, then answers after the call has returned.</summary>
-    internal abstract class RequestController<T> : IRequestController where T : class
+    internal abstract class RequestController<T> : IRequestController
     {
         public bool IsProcessing { get; private set; }
         public event EventHandler<RequestControllerEventArgs<IRequestController>> RequestFailed;
@@ -187,9 +179,9 @@ namespace Scoreloop.CoreSocial.API
             {
                 IsProcessing = false;
                 if (error == ErrorDetail.None)
-                    succeeded(new RequestControllerEventArgs<T> { Controller = this as T });
+                    succeeded(new RequestControllerEventArgs<T>());
                 else
-                    RequestFailed?.Invoke(this, new RequestControllerEventArgs<IRequestController> { Controller = this, Error = new RequestError { ErrorDetail = error } });
+                    RequestFailed?.Invoke(this, new RequestControllerEventArgs<IRequestController> { Error = new RequestError { ErrorDetail = error } });
             });
         }
     }
