@@ -57,14 +57,20 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            Console.WriteLine("[phone] photo library opens");
+            Completed?.Invoke(this, PickPhoto("photo library"));
+        }
+
+        /// <summary>Leaves the game for the picker, which hands back the picture the setting names.</summary>
+        internal static PhotoResult PickPhoto(string picker)
+        {
+            Console.WriteLine("[phone] " + picker + " opens");
             PhoneApplicationService.Current.RaiseDeactivated();
             PhotoResult result = PickedPhoto();
             PhoneApplicationService.Current.RaiseActivated();
-            Completed?.Invoke(this, result);
+            return result;
         }
 
-        internal static PhotoResult PickedPhoto()
+        private static PhotoResult PickedPhoto()
         {
             string file = Environment.GetEnvironmentVariable("DOODLEDASH_PHOTO");
             if (string.IsNullOrEmpty(file) || !File.Exists(file))
@@ -86,11 +92,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            Console.WriteLine("[phone] camera opens");
-            PhoneApplicationService.Current.RaiseDeactivated();
-            PhotoResult result = PhotoChooserTask.PickedPhoto();
-            PhoneApplicationService.Current.RaiseActivated();
-            Completed?.Invoke(this, result);
+            Completed?.Invoke(this, PhotoChooserTask.PickPhoto("camera"));
         }
     }
 }
