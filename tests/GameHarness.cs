@@ -49,9 +49,7 @@ namespace Tests
             MelraRel.WP7.GameFramework.Helper.blendAlpha = MelraRel.WP7.GameFramework.Helper.blendColor = null;
             Console.SetOut(Output);
             Game = new DoodleDashGame();
-            // As the start does: the mouse's touches and gestures reach the touch panel.
-            TouchPanel.EnableMouseTouchPoint = true;
-            TouchPanel.EnableMouseGestures = true;
+            Program.Prepare(Game);
             setup?.Invoke(Game);
             if (activated) PhoneApplicationService.Current.RaiseActivated();
             else PhoneApplicationService.Current.RaiseLaunching();
@@ -137,6 +135,14 @@ namespace Tests
             Touch(from, InputType.Pressed);
             for (int step = 1; step <= 5; step++) Touch(Vector2.Lerp(from, to, step / 5f), InputType.Moved);
             Touch(to, InputType.Released);
+        }
+
+        /// <summary>The game window losing or regaining the focus, as MonoGame's platform reports it.</summary>
+        public void Focus(bool focused)
+        {
+            object platform = typeof(Microsoft.Xna.Framework.Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            platform.GetType().GetProperty("IsActive").SetValue(platform, focused);
+            Frames(1);
         }
 
         /// <summary>The phone's Back key on the topmost screen.</summary>

@@ -177,10 +177,12 @@ namespace Tests
             {
                 StartRun(harness);
                 harness.Until(() => State<float>("Journey") > 50);
-                PhoneApplicationService.Current.RaiseDeactivated();
+                harness.Focus(true);
+                // Another window takes the focus: the phone's Deactivated.
+                harness.Focus(false);
                 Assert.Equal(GameState.Pause, State<GameState>("GameState"));
                 Assert.Equal("GamePlayScreen", State<string>("FocusScreen"));
-                PhoneApplicationService.Current.RaiseActivated();
+                harness.Focus(true);
                 harness.WaitFor<GamePauseScreen>();
                 PhoneApplicationService.Current.RaiseDeactivated();
                 Assert.Equal("GamePauseScreen", State<string>("FocusScreen"));

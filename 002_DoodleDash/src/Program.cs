@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Microsoft.Phone.Shell;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace DoodleDash
@@ -16,22 +17,33 @@ namespace DoodleDash
         {
             using (var game = new DoodleDashGame())
             {
-                // The phone's screen is a window here, so that it can turn to portrait (480x800)
-                // for the highscore screen and back, as the phone did.
-                game.Graphics.IsFullScreen = false;
-                TouchPanel.EnableMouseTouchPoint = true;
-                TouchPanel.EnableMouseGestures = true;
-                game.Components.Add(new TouchScreen(game));
-                PhoneApplicationService phone = PhoneApplicationService.Current;
-                game.Activated += (sender, e) => phone.RaiseActivated();
-                game.Deactivated += (sender, e) => phone.RaiseDeactivated();
-                game.Exiting += (sender, e) => phone.RaiseClosing();
+                Prepare(game);
                 if (args.Contains("--activated"))
-                    phone.RaiseActivated();
+                    PhoneApplicationService.Current.RaiseActivated();
                 else
-                    phone.RaiseLaunching();
+                    PhoneApplicationService.Current.RaiseLaunching();
                 game.Run();
             }
+        }
+
+        /// <summary>
+        /// Joins the game to the desktop as the phone's host did: a window, the mouse as touches,
+        /// and the window's focus and exit as the phone's lifecycle events.
+        /// </summary>
+        public static void Prepare(DoodleDashGame game)
+        {
+            // The phone's screen is a window here, so that it can turn to portrait (480x800)
+            // for the highscore screen and back, as the phone did.
+            game.Graphics.IsFullScreen = false;
+            TouchPanel.EnableMouseTouchPoint = true;
+            TouchPanel.EnableMouseGestures = true;
+            game.Components.Add(new TouchScreen(game));
+            PhoneApplicationService phone = PhoneApplicationService.Current;
+            // The window's focus, which AEGame's own Activated and Deactivated (the phone's) hide.
+            Game window = game;
+            window.Activated += (sender, e) => phone.RaiseActivated();
+            window.Deactivated += (sender, e) => phone.RaiseDeactivated();
+            game.Exiting += (sender, e) => phone.RaiseClosing();
         }
     }
 }
