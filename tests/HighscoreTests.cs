@@ -84,6 +84,12 @@ namespace Tests
                 harness.TapOn(high, "buttonOk");
                 Assert.Empty(Leaderboard.Current.GetList(harness.Game.GameModes[0]));
 
+                // Once the confirmation has closed, a drag pages the online lists again.
+                harness.TapOn(high, "button24Hours");
+                harness.Until(() => Rows(high)[2].StartsWith("1   rival"));
+                harness.Drag(new Vector2(200, 500), new Vector2(200, 300));
+                harness.Until(() => Rows(high)[2].StartsWith("12   "));
+
                 harness.Back();
                 harness.WaitFor<MenuScreen>();
                 Assert.Equal(800, harness.Game.GraphicsDevice.Viewport.Width);

@@ -1,4 +1,6 @@
 using System.IO;
+using System.IO.Pipes;
+using System.Linq;
 using DoodleDash;
 using DoodleDash.Screens;
 using MelraRel.RoundyDash.Screens;
@@ -143,16 +145,29 @@ namespace Tests
                     harness.Frames(10);
                     Assert.Equal("Runner_12345", GameHarness.Field<InputBox>(over, "input_name").Text);
                     Assert.Equal("Runner_123", Leaderboard.Current.GetLatest(mode).Nickname);
+
+                    // The keyboard left open on this screen is given up by the next run's: the
+                    // typed name goes to the latest run only.
+                    using (var typing = new AnonymousPipeServerStream(PipeDirection.Out))
+                    using (var typed = new StreamWriter(typing) { AutoFlush = true })
+                    {
+                        System.Console.SetIn(new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, typing.ClientSafePipeHandle)));
+                        harness.TapOn(over, "input_name");
+                        harness.TapOn(over, "button_retry");
+                        harness.WaitFor<GamePlayScreen>();
+                        Assert.Equal(GameState.Playing, State<GameState>("GameState"));
+                        Assert.Equal(3, State<int>("Lifes"));
+                        harness.Until(() => harness.Game.Screens.FocusScreen is GameOverScreen, 4000);
+                        harness.TapOn(harness.WaitFor<GameOverScreen>(), "input_name");
+                        typed.WriteLine("Second");
+                        harness.Until(() => Leaderboard.Current.GetLatest(mode).Nickname == "Second");
+                        Assert.Equal(new[] { "Runner_123", "Second" }, Leaderboard.Current.GetList(mode).Select(d => d.Nickname).OrderBy(n => n));
+                    }
                 }
                 finally
                 {
                     System.Console.SetIn(keyboard);
                 }
-
-                harness.TapOn(over, "button_retry");
-                harness.WaitFor<GamePlayScreen>();
-                Assert.Equal(GameState.Playing, State<GameState>("GameState"));
-                Assert.Equal(3, State<int>("Lifes"));
             }
         }
 

@@ -117,6 +117,14 @@ namespace Tests
                     Assert.True(harness.Game.ScoreloopClient.Session.User.HasValidImage);
                     Assert.True(File.Exists(new Uri(url).LocalPath));
 
+                    // A new picture saved later with a new name is uploaded too.
+                    harness.Back();
+                    Choose(harness, profile, 0, "[phone] photo library opens");
+                    SubmitName(harness, profile, "Pictured");
+                    WaitForTip(harness, "Tips_Bg_Succefull");
+                    Assert.Equal("Pictured", harness.Game.ScoreloopClient.Session.User.Login);
+                    Assert.NotEqual(url, harness.Game.ScoreloopClient.Session.User.ImageURL);
+
                     harness.Back();
                     harness.Back();
                     Assert.Same(high, harness.Game.Screens.FocusScreen);

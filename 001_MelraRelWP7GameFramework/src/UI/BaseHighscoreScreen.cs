@@ -2116,8 +2116,8 @@ namespace MelraRel.WP7.GameFramework.UI
         private void buttonClear_Released(object sender, TouchEventArgs e)
         {
             buttonClear.Background = btn_clear;
-            // dataClear blocks gestures while the confirmation is open; Cancel and the back key
-            // reset it.
+            // dataClear blocks gestures while the confirmation is open; OK, Cancel and the back
+            // key reset it.
             dataClear = true;
             confirmLayer.Visible = true;
         }
@@ -2173,6 +2173,7 @@ namespace MelraRel.WP7.GameFramework.UI
             lineLabels.Clear();
             buttonOk.Background = btn_ok;
             confirmLayer.Visible = false;
+            dataClear = false;
             // This clears only this device's table for the selected mode; the refresh that follows
             // shows the "No one has submitted" tip.
             Leaderboard.Current.Clear(this.selectedMode);

@@ -423,6 +423,7 @@ namespace MelraRel.WP7.GameFramework.UI
                     }
                     else
                     {
+                        this.hasUpdata = false;
                         StateManager.Current.SetState<bool>("Loading", false);
                         this.Popup(new TipsScreen(this, "Tips_Bg_Succefull", false),1001);
                     }
