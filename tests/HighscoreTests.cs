@@ -62,6 +62,7 @@ namespace Tests
                 harness.TapOn(high, "button_Next");
                 harness.Until(() => Rows(high)[2].StartsWith("12   "));
                 Assert.Equal("13   " + login, Rows(high)[3]);
+                Assert.Equal(string.Empty, Rows(high)[4]);
                 harness.TapOn(high, "button_Previous");
                 harness.Until(() => Rows(high)[2].StartsWith("1   "));
 

@@ -1434,12 +1434,17 @@ namespace MelraRel.WP7.GameFramework.UI
         }
         private void LoadData()
         {
-            // Online entries go to rows 2 and on, below the my-record block. The paging buttons
-            // then show only when a range exists in that direction.
+            // Online entries go to rows 2 and on, below the my-record block; the rows below a short
+            // page are emptied. The paging buttons then show only when a range exists in that direction.
             for (int i = 0; i < Name.Count; i++)
             {
                 nameLabels[i + 2].Text = Name[i].ToString();
                 scoreLabels[i + 2].Text = Score[i].ToString();
+            }
+            for (int i = Name.Count + 2; i < nameLabels.Count; i++)
+            {
+                nameLabels[i].Text = string.Empty;
+                scoreLabels[i].Text = string.Empty;
             }
             button_Next.Visible = true;
             button_Previous.Visible = true;
