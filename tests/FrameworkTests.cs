@@ -5,8 +5,11 @@ using System.Linq;
 using DoodleDash;
 using DoodleDash.Screens;
 using DoodleDash.Sprites;
+using MelraRel.RoundyDash.Screens;
 using MelraRel.WP7.GameFramework;
+using MelraRel.WP7.GameFramework.UI.Control;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Tests
@@ -137,9 +140,56 @@ namespace Tests
                 harness.Until(() => ended != null, 60);
                 Assert.Equal("Doodle_Jump", ended);
                 Assert.Equal(Microsoft.Xna.Framework.Audio.SoundState.Stopped, AudioManager.Current.GetState("Doodle_Jump"));
+                AudioManager.Current.PauseSoundEffect();
+                AudioManager.Current.ResumeSoundEffect();
+                Assert.Equal(Microsoft.Xna.Framework.Audio.SoundState.Stopped, AudioManager.Current.GetState("Doodle_Jump"));
 
                 FrameRateCounter counter = harness.Game.Components.OfType<FrameRateCounter>().Single();
                 harness.Until(() => counter.FrameRate > 0, 90);
+            }
+        }
+
+        [Fact]
+        public void TheLoaderAndTheLayersFinishLoadingWhenNothingIsLeftToLoad()
+        {
+            using (var harness = new GameHarness())
+            {
+                MenuScreen menu = harness.WaitFor<MenuScreen>();
+                Assert.All(menu.Layers, layer => Assert.True(layer.IsLoaded));
+                BackgroundContentManager content = harness.Game.BackgroundContent;
+                content.Load<Texture2D>("Dropped", "Pending", "Textures\\bg_help.jpg");
+                content.UnLoad("Dropped", "Pending");
+                harness.Until(() => content.IsLoaded, 5);
+            }
+        }
+
+        [Fact]
+        public void AScrollingBackgroundFillsBehindItAZeroTimeFadeShowsAndAnEmptyInputBoxDraws()
+        {
+            using (var harness = new GameHarness())
+            {
+                MenuScreen menu = harness.WaitFor<MenuScreen>();
+                var background = new MelraRel.WP7.GameFramework.UI.Control.Background { Image = harness.Game.BackgroundContent.Get<Texture2D>("Shared", "Bg_Home_Page"), Direction = new Vector2(0, 1), Speed = 300 };
+                menu.Layers.OrderBy(layer => layer.ZIndex).First().AddChild(background);
+                for (int i = 0; i < 2; i++) background.Update(TimeSpan.FromMilliseconds(100), TimeSpan.Zero);
+                var visible = GameHarness.Field<System.Collections.Generic.List<Vector2>>(background, "visiblePositions");
+                Assert.Contains(visible, position => position.Y == 30);
+                Assert.Contains(visible, position => position.Y == 30 - background.Height);
+
+                var message = new Message { Animation = MessageAnimation.Fade, StayTime = TimeSpan.FromSeconds(1) };
+                for (int i = 0; i < 2; i++) message.Update(TimeSpan.FromMilliseconds(16), TimeSpan.Zero);
+                Assert.Equal(1f, message.Opacity);
+
+                var label = new Label { Font = harness.Game.DefaultFont, Text = "a", Background = background.Image };
+                label.Text = null;
+                label.Background = null;
+                var box = new InputBox { Font = harness.Game.DefaultFont };
+                using (var batch = new SpriteBatch(harness.Game.GraphicsDevice))
+                {
+                    batch.Begin();
+                    box.Draw(batch, TimeSpan.Zero, TimeSpan.Zero);
+                    batch.End();
+                }
             }
         }
 

@@ -4,6 +4,7 @@ using DoodleDash.Screens;
 using MelraRel.RoundyDash.Screens;
 using MelraRel.WP7.GameFramework.UI.Control;
 using Microsoft.Advertising.Mobile.Xna;
+using MelraRel.WP7.GameFramework.Input;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -28,6 +29,17 @@ namespace Tests
                 harness.Until(() => second.Position.X == 0);
                 Assert.Equal(-first.Width, first.Position.X);
 
+                harness.Drag(new Vector2(200, 240), new Vector2(600, 240));
+                harness.Until(() => first.Position.X == 0);
+
+                // A finger turning back while the first page slides away: the slide ends on page two.
+                harness.Touch(new Vector2(600, 240), InputType.Pressed);
+                harness.Touch(new Vector2(500, 240), InputType.Moved);
+                harness.Touch(new Vector2(560, 240), InputType.Moved);
+                harness.Touch(new Vector2(560, 240), InputType.Released);
+                harness.Until(() => second.Position.X == 0, 30);
+                harness.Frames(5);
+                Assert.Equal(0, second.Position.X);
                 harness.Drag(new Vector2(200, 240), new Vector2(600, 240));
                 harness.Until(() => first.Position.X == 0);
 

@@ -151,5 +151,18 @@ namespace Tests
                 Assert.True(exited);
             }
         }
+
+        [Fact]
+        public void WithoutABannerAdTheMenuAndItsQuitPromptStillOpenAndClose()
+        {
+            using (var harness = new GameHarness(setup: game => game.AdEnabled = false))
+            {
+                MenuScreen menu = harness.WaitFor<MenuScreen>();
+                Assert.Null(harness.Game.BannerAd);
+                harness.Back();
+                harness.TapOn(harness.WaitFor<QuitConfirmScreen>(), "button_no");
+                Assert.Same(menu, harness.Game.Screens.FocusScreen);
+            }
+        }
     }
 }

@@ -110,14 +110,15 @@ namespace MelraRel.WP7.GameFramework
                     // together, so a key present in one is present in the other.
                     if (soundEffectInstancePlayedDuration[key] >= soundEffectInstancePlayDuration[key])
                     {
-                        if (soundEffectInstancePlayEndCallback.ContainsKey(key))
-                        {
-                            // The callback runs before the stop. If it starts a new repeated play
-                            // of the same key, the next line stops that play and removes its new
-                            // timing entries.
-                            soundEffectInstancePlayEndCallback[key](key);
-                        }
+                        // The callback runs after the stop, so it may start a new repeated play
+                        // of the same key.
+                        PlayEndCallback callback;
+                        soundEffectInstancePlayEndCallback.TryGetValue(key, out callback);
                         this.StopSoundEffect(key);
+                        if (callback != null)
+                        {
+                            callback(key);
+                        }
                     }
                 }
             }
@@ -153,6 +154,7 @@ namespace MelraRel.WP7.GameFramework
                 {
                     soundEffectInstancePool[key].Stop();
                 }
+                soundEffectInstancePool[key].Dispose();
                 soundEffectInstancePool.Remove(key);
                 soundEffectInstanceWeight.Remove(key);
             }
@@ -336,6 +338,7 @@ namespace MelraRel.WP7.GameFramework
                                 {
                                     // The instance is already stopped, so dropping it from the
                                     // pool does not cut off audible sound.
+                                    soundEffectInstancePool[key2].Dispose();
                                     soundEffectInstancePool.Remove(key2);
                                     soundEffectInstanceWeight.Remove(key2);
                                 }
@@ -409,16 +412,11 @@ namespace MelraRel.WP7.GameFramework
             {
                 foreach (var instance in soundEffectInstancePool.Values.ToArray())
                 {
-                    // Any pooled instance that is not paused is played. This restarts stopped
-                    // ones, including those whose repeat budget ran out, and their weight does not
-                    // change.
+                    // Only paused instances go on. Stopped ones, including those whose repeat
+                    // budget ran out, stay stopped.
                     if (instance.State == SoundState.Paused)
                     {
                         instance.Resume();
-                    }
-                    else
-                    {
-                        instance.Play();
                     }
                 }
             }

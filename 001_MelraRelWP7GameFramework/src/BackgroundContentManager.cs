@@ -67,7 +67,8 @@ namespace MelraRel.WP7.GameFramework
         {
             // At most one asset loads per Update call, spreading the work over frames. The
             // unloaded group with the lowest Order goes first, then its lowest-Order asset. Both
-            // orders follow registration sequence.
+            // orders follow registration sequence. A group left with nothing to load (its pending
+            // assets were unloaded) is marked loaded.
             if (!IsLoaded)
             {
                 AssetGroup ag = cache.Values.Where(i => !i.IsLoaded).OrderBy(i => i.Order).FirstOrDefault();
@@ -83,6 +84,10 @@ namespace MelraRel.WP7.GameFramework
                 if (a != null)
                 {
                     LoadAsset(a);
+                }
+                else
+                {
+                    ag.IsLoaded = true;
                 }
             }
             base.Update(gameTime);
@@ -165,13 +170,16 @@ namespace MelraRel.WP7.GameFramework
             else
             {
                 // A re-registered key keeps its original Order but takes the new path and type.
-                // loadedCounter drops by one because reloading it will count it again.
+                // If it was loaded, loadedCounter drops by one because reloading it will count it
+                // again.
+                if (cache[group].Assets[key].IsLoaded)
+                {
+                    loadedCounter--;
+                }
                 cache[group].IsLoaded = false;
                 cache[group].Assets[key].IsLoaded = false;
                 cache[group].Assets[key].Path = path;
                 cache[group].Assets[key].Type = typeof(T);
-
-                loadedCounter--;
             }
         }
         /// <summary>
@@ -198,10 +206,18 @@ namespace MelraRel.WP7.GameFramework
         {
             // The group must exist, or the dictionary indexer throws KeyNotFoundException.
             // Progress is not recalculated here.
+            if (cache[group].Assets.ContainsKey(key))
+            {
+                DisposeTexture(cache[group].Assets[key]);
+            }
             cache[group].Assets.Remove(key);
         }
         public void UnLoad(string group)
         {
+            foreach (Asset asset in cache[group].Assets.Values)
+            {
+                DisposeTexture(asset);
+            }
             cache[group].Assets.Clear();
             cache.Remove(group);
         }
@@ -210,7 +226,26 @@ namespace MelraRel.WP7.GameFramework
         /// </summary>
         public void UnLoad()
         {
+            foreach (AssetGroup ag in cache.Values)
+            {
+                foreach (Asset asset in ag.Assets.Values)
+                {
+                    DisposeTexture(asset);
+                }
+            }
             cache.Clear();
+            loadedCounter = 0;
+        }
+        /// <summary>
+        /// Textures are made here from raw files, not by a content manager, so they are released
+        /// here when unloaded.
+        /// </summary>
+        private void DisposeTexture(Asset asset)
+        {
+            if (asset.data is Texture2D)
+            {
+                ((Texture2D)asset.data).Dispose();
+            }
         }
         /// <summary>
         /// 返回资源

@@ -104,6 +104,9 @@ namespace MelraRel.WP7.GameFramework
       // The back buffer is restored first; the result cannot be drawn as a texture while it is
       // still the active target.
       graphics.SetRenderTarget(null);
+      // The decoded source and the batch were only needed for the copy.
+      spriteBatch.Dispose();
+      result.Dispose();
 
       return texture;
     }

@@ -311,6 +311,7 @@ namespace MelraRel.WP7.GameFramework
             {
                 settings.Remove(key);
             }
+            settings.Save();
         }
 
         /// <summary>

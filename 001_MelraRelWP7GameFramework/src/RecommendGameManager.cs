@@ -133,8 +133,11 @@ namespace MelraRel.WP7.GameFramework
         {
             try
             {
-                var stream = e.Result;
-                var texture = Texture2D.FromStream(graphicsDevice, stream);
+                Texture2D texture;
+                using (var stream = e.Result)
+                {
+                    texture = Texture2D.FromStream(graphicsDevice, stream);
+                }
 
                 // The tag comes from OpenReadAsync. Any other tag leaves the texture unassigned.
                 switch (e.UserState.ToString())
@@ -203,7 +206,11 @@ namespace MelraRel.WP7.GameFramework
                 task.Show();
                 return;
             }
-            catch { }
+            catch
+            {
+                // The store page did not open, so a later tap may try again.
+                RecommendGameManager.navigating = false;
+            }
         }
     }
 }

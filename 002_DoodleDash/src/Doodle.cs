@@ -457,13 +457,14 @@ namespace DoodleDash
                 }
                 else
                 {
-                    if (CurrentFrame.X == 3)
+                    // Holds on the last of the three frames instead of looping.
+                    if (CurrentFrame.X == 2)
                         IsFrameLoop = false;
 
                     float temp;
                     temp = Position.Y;
                     if (!StateManager.Current.GetState<bool>(S.Pause))
-                        Position = new Vector2(Config.DOODLE_X, temp + Speed * gameOver_t + G * gameOver_t * gameOver_t / 2);
+                        Position = new Vector2(Config.DOODLE_X, temp + (Speed + G * gameOver_t) * elapsedTime.Milliseconds * 0.001f);
                     if (Position.Y >= 480)
                         StateManager.Current.SetState(S.GameState, GameState.Gameover);
                 }

@@ -76,6 +76,8 @@ namespace DoodleDash
         void ResetConfirmScreen_BackKeyPressed(object sender, CancelEventArgs e)
         {
             AudioManager.Current.PlaySoundEffect("Button_Click");
+            // Cancelled, as in the other popups, so the back key only closes the prompt.
+            e.Cancel = true;
             this.ExitScreen();
         }
 

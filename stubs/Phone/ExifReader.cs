@@ -1,5 +1,6 @@
 // Stand-in for ExifLib (not served by NuGet): reads a JPEG's EXIF orientation, handing the reading
-// on to the MetadataExtractor package. The stream is left at its start for the caller's decode.
+// on to the MetadataExtractor package. The stream is left where the reading ended; the caller
+// rewinds it for its decode.
 using System.IO;
 using System.Linq;
 using MetadataExtractor;
@@ -26,14 +27,12 @@ namespace ExifLib
     {
         public static JpegInfo ReadJpeg(Stream stream, string fileName)
         {
-            long start = stream.Position;
             var info = new JpegInfo();
             var exif = JpegMetadataReader.ReadMetadata(stream).OfType<ExifIfd0Directory>().FirstOrDefault();
             if (exif != null && exif.TryGetInt32(ExifDirectoryBase.TagOrientation, out int orientation))
             {
                 info.Orientation = (ExifOrientation)orientation;
             }
-            stream.Position = start;
             return info;
         }
     }

@@ -833,11 +833,11 @@ namespace MelraRel.WP7.GameFramework.UI
                             if (gesture.Position.X > 10 && gesture.Position.X < width - PADDING && gesture.Position.Y > 80 && gesture.Position.Y <150)
                             {
                                 Ges = true;
-                                // If no mode button reaches past the right edge, the strip already
-                                // fits and is not scrolled.
+                                // If no mode button reaches past the right or the left edge, the
+                                // strip already fits and is not scrolled.
                                 for (int i = 0; i < modeButtons.Count; i++)
                                 {
-                                    if (modeButtons[i].Position.X + modeButtons[i].Width > width)
+                                    if (modeButtons[i].Position.X + modeButtons[i].Width > width || modeButtons[i].Position.X < 0)
                                     {
                                         break;
                                     }
@@ -1216,8 +1216,11 @@ namespace MelraRel.WP7.GameFramework.UI
             {
                 // e.Result throws when the download failed or was cancelled. The catch then leaves
                 // the avatar's previous background in place.
-                System.IO.Stream data = e.Result;
-                Texture2D texture = Texture2D.FromStream((Context as AEGame).GraphicsDevice, data);
+                Texture2D texture;
+                using (System.IO.Stream data = e.Result)
+                {
+                    texture = Texture2D.FromStream((Context as AEGame).GraphicsDevice, data);
+                }
                 // Texture2D.FromStream does not premultiply alpha, while the default blending in
                 // XNA 4 expects premultiplied colours.
                 myAvatar.Background = texture.ConvertToPremultipliedAlpha();
@@ -1323,9 +1326,8 @@ namespace MelraRel.WP7.GameFramework.UI
                 }
                 else
                 {
-                    // For modes whose Order is not DESC, the sign of Result is flipped before
-                    // formatting. The page rows pass Result unchanged.
-                    myRecord.Text = Leaderboard.Current.FormatScore(selectedMode, -myRecordController.Scores[0].Result).Elide(myRecord.Width, myRecord.Font);
+                    // Result is formatted as submitted for every Order, as in the page rows.
+                    myRecord.Text = Leaderboard.Current.FormatScore(selectedMode, myRecordController.Scores[0].Result).Elide(myRecord.Width, myRecord.Font);
                 }
                 myRank.Text = myRecordController.Scores[0].Rank.ToString().Elide(myRank.Width, myRank.Font);
 

@@ -169,7 +169,7 @@ namespace MelraRel.WP7.GameFramework.UI
         /// </summary>
         public virtual void Update(TimeSpan elapsedTime, TimeSpan totalTime)
         {
-            if (isAsyncLoaded)
+            if (!isAsyncLoaded)
             {
                 //非同期ロードが完了したかどうか
                 if ((Context as AEGame).BackgroundContent.CheckLoaded(string.Format("{0}_{1}", GetType().Name, Name))) isAsyncLoaded = true;

@@ -398,6 +398,8 @@ namespace MelraRel.WP7.GameFramework.UI
             }
             catch (Exception)
             {
+                StateManager.Current.SetState<bool>("Loading", false);
+                this.Popup(new TipsScreen(this, "Tips_Bg_Fail", false),1001);
             }
         }
         /// <summary>
@@ -500,6 +502,7 @@ namespace MelraRel.WP7.GameFramework.UI
 
         private void cameraCaptureTask_Completed(object sender, PhotoResult e)
         {
+            camareBtn.Background = Button_Camra;
             if (e.TaskResult == TaskResult.OK)
             {
                 // Rewound so ExifReader reads the JPEG from its start.
@@ -529,6 +532,8 @@ namespace MelraRel.WP7.GameFramework.UI
                     default:
                         break;
                 }
+                // Reading the EXIF data moved the stream on; Draw decodes it from the start.
+                this.chooseImageStream.Position = 0;
                 
                 StateManager.Current.SetState<bool>("UseNewPic", true);
             }
@@ -568,9 +573,11 @@ namespace MelraRel.WP7.GameFramework.UI
                 // Setting the render target back to null returns drawing to the back buffer.
                 spriteBatch.GraphicsDevice.SetRenderTarget(null);
                 this.headImageBtn.Background = renderTarget;
+                headImage.Dispose();
                 // headImage now holds the rotated 146x146 result, which is what UpdateProfileImage
                 // uploads.
                 headImage = this.headImageBtn.Background;
+                this.chooseImageStream.Dispose();
                 this.chooseImageStream = null;
                 this.Roation = 0.0f;
             }
@@ -593,10 +600,12 @@ namespace MelraRel.WP7.GameFramework.UI
                 return;
             }
 
-            Stream stream = e.Result;
             // The downloaded portrait also becomes headImage, so a later upload sends it unless a
             // new photo is chosen.
-            this.headImage = Texture2D.FromStream(game.GraphicsDevice,stream, 146, 146, true);
+            using (Stream stream = e.Result)
+            {
+                this.headImage = Texture2D.FromStream(game.GraphicsDevice,stream, 146, 146, true);
+            }
             this.headImageBtn.Background = this.headImage;
         }
 

@@ -67,8 +67,10 @@ namespace MelraRel.WP7.GameFramework.XNA
         public void UnLoad()
         {
             content.Unload();
-            // Clearing only drops the cached references. The next LoadTexture2D decodes the bytes
-            // again.
+            // The cached textures were made here, not by the content manager, so they are
+            // released here. The next LoadTexture2D decodes the bytes again.
+            foreach (Texture2D texture in cache.Values)
+                texture.Dispose();
             cache.Clear();
         }
     }

@@ -89,7 +89,8 @@ namespace DoodleDash.Screens
                     case GestureType.HorizontalDrag:
                     case GestureType.FreeDrag:
                         // A left swipe only starts a slide while page 1 is fully shown. A right
-                        // swipe only starts once page 1 has moved left.
+                        // swipe only starts once page 1 has moved fully left, so the two slides
+                        // never run at once.
                         if (gestureSample.Delta.X < 0)
                         {
                             if (helpBack1.Position.X == 0)
@@ -99,7 +100,7 @@ namespace DoodleDash.Screens
                         }
                         else if (gestureSample.Delta.X > 0)
                         {
-                            if (helpBack1.Position.X < 0)
+                            if (helpBack1.Position.X == -helpBack1.Width)
                             {
                                 rightFan = true;
                             }

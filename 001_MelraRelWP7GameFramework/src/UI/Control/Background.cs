@@ -140,19 +140,19 @@ namespace MelraRel.WP7.GameFramework.UI.Control
 
         positions = remove;
         int count = positions.Count;
-        // With no tiles left, three are laid end to end from Position. A 480x800 image moving
-        // along (0, 1) starts at Position, +(0, 800) and +(0, 1600).
+        // With no tiles left, three are laid end to end from Position, behind it as it travels. A
+        // 480x800 image moving along (0, 1) starts at Position, -(0, 800) and -(0, 1600).
         if (count == 0)
         {
           positions.Add(Position);
-          positions.Add(Position + (new Vector2(width, height) * Direction));
-          positions.Add(Position + (new Vector2(width, height) * Direction * 2));
+          positions.Add(Position - (new Vector2(width, height) * Direction));
+          positions.Add(Position - (new Vector2(width, height) * Direction * 2));
         }
         else if (count < 3)
         {
-          // Adds one tile per frame, a full tile beyond the last kept one, until there are three
+          // Adds one tile per frame, a full tile behind the last kept one, until there are three
           // again.
-          positions.Add(positions[count - 1] + (new Vector2(width, height) * Direction));
+          positions.Add(positions[count - 1] - (new Vector2(width, height) * Direction));
         }
       }
     }
@@ -185,8 +185,8 @@ namespace MelraRel.WP7.GameFramework.UI.Control
             }
             else
             {
-              // Without an image, a 1x1 texture made from Color is stretched over Bounds.
-              spriteBatch.Draw(this.Color.ToTexture2D(spriteBatch.GraphicsDevice, 1, 1), this.Bounds, default(Rectangle?),
+              // Without an image, a 1x1 texture made from Color is stretched over the tile.
+              spriteBatch.Draw(this.Color.ToTexture2D(spriteBatch.GraphicsDevice, 1, 1), ExtensionMethods.ToRectangle(position, Width, Height), default(Rectangle?),
                 Color.White * MathHelper.Clamp(this.Opacity, 0f, 1f), this.rotation, this.origin,
                 SpriteEffects.None, MathHelper.Clamp(this.zIndex * 0.0001f, 0f, 1f));
             }

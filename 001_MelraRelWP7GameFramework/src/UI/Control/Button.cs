@@ -292,9 +292,9 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                      * Prepare text position
                      */
                     Vector2 position = Vector2.Zero; //position relative to button coordinates
-                    // Content area inside the padding. Example: a 200x60 button with padding 10
-                    // gives 180x40, and the default case then puts a 100x20 text at (40,10)
-                    // relative to Position.
+                    // Content area inside the padding, starting at the left and top padding.
+                    // Example: a 200x60 button with padding 10 gives 180x40, and the default case
+                    // then puts a 100x20 text at (50,20) relative to Position.
                     Vector2 size = new Vector2(this.width - this.PaddingLeft - this.PaddingRight, this.height - this.PaddingTop - this.PaddingBottom);
                     // Offsets are relative to Position. Text is always drawn with rotation 0 and
                     // scale 1 and laid out from the unscaled width and height, so it ignores the
@@ -302,22 +302,22 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                     switch (this.Alignment)
                     {
                         case AlignmentType.Left:
-                            position = new Vector2(this.PaddingLeft, (size.Y - this.textSize.Y) / 2);
+                            position = new Vector2(0, (size.Y - this.textSize.Y) / 2);
                             break;
                         case AlignmentType.Right:
                             position = new Vector2(size.X - this.textSize.X, (size.Y - this.textSize.Y) / 2);
                             break;
                         case AlignmentType.TopLeft:
-                            position = new Vector2(this.PaddingLeft, this.PaddingTop);
+                            position = Vector2.Zero;
                             break;
                         case AlignmentType.TopMiddle:
-                            position = new Vector2((size.X - this.textSize.X) / 2, this.PaddingTop);
+                            position = new Vector2((size.X - this.textSize.X) / 2, 0);
                             break;
                         case AlignmentType.TopRight:
-                            position = new Vector2(size.X - this.textSize.X, this.PaddingTop);
+                            position = new Vector2(size.X - this.textSize.X, 0);
                             break;
                         case AlignmentType.BottomLeft:
-                            position = new Vector2(this.PaddingLeft, size.Y - this.textSize.Y);
+                            position = new Vector2(0, size.Y - this.textSize.Y);
                             break;
                         case AlignmentType.BottomMiddle:
                             position = new Vector2((size.X - this.textSize.X) / 2, size.Y - this.textSize.Y);
@@ -329,6 +329,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                             position = (size - this.textSize) / 2;
                             break;
                     }
+                    position += new Vector2(this.PaddingLeft, this.PaddingTop);
 
                     //Draw shadow
                     if (this.textShadowWidth > 0)

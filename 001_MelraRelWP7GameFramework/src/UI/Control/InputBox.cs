@@ -265,15 +265,15 @@ namespace MelraRel.WP7.GameFramework.UI.Control
 						newText = newText.Substring(0, this.MaxLength);
 
                     // Offsets are relative to Position. The content area is the size minus
-                    // padding: 120x24 with padding 4 gives 112x16, and a 10-pixel-high text
-                    // centred vertically sits at y = 3.
+                    // padding, starting at the left and top padding: 120x24 with padding 4 gives
+                    // 112x16, and a 10-pixel-high text centred vertically sits at y = 4 + 3 = 7.
                     Vector2 textPosition = Vector2.Zero;
 					Vector2 contentSize = new Vector2(this.width - PaddingLeft - PaddingRight, this.height - PaddingTop - PaddingBottom);
 
 					switch (this.alignment)
 					{
 						case AlignmentType.Left:
-							textPosition = new Vector2(this.PaddingLeft, (contentSize.Y - this.textSize.Y) / 2);
+							textPosition = new Vector2(0, (contentSize.Y - this.textSize.Y) / 2);
 							break;
 						case AlignmentType.Center:
 							textPosition = (contentSize - this.textSize) / 2;
@@ -282,16 +282,16 @@ namespace MelraRel.WP7.GameFramework.UI.Control
 							textPosition = new Vector2(contentSize.X - this.textSize.X, (contentSize.Y - this.textSize.Y) / 2);
 							break;
 						case AlignmentType.TopLeft:
-							textPosition = new Vector2(this.PaddingLeft, this.PaddingTop);
+							textPosition = Vector2.Zero;
 							break;
 						case AlignmentType.TopMiddle:
-							textPosition = new Vector2((contentSize.X - this.textSize.X) / 2, this.PaddingTop);
+							textPosition = new Vector2((contentSize.X - this.textSize.X) / 2, 0);
 							break;
 						case AlignmentType.TopRight:
-							textPosition = new Vector2(contentSize.X - this.textSize.X, this.PaddingTop);
+							textPosition = new Vector2(contentSize.X - this.textSize.X, 0);
 							break;
 						case AlignmentType.BottomLeft:
-							textPosition = new Vector2(this.PaddingLeft, contentSize.Y - this.textSize.Y);
+							textPosition = new Vector2(0, contentSize.Y - this.textSize.Y);
 							break;
 						case AlignmentType.BottomMiddle:
 							textPosition = new Vector2((contentSize.X - this.textSize.X) / 2, contentSize.Y - this.textSize.Y);
@@ -300,6 +300,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
 							textPosition = new Vector2(contentSize.X - this.textSize.X, contentSize.Y - this.textSize.Y);
 							break;
 					}
+					textPosition += new Vector2(this.PaddingLeft, this.PaddingTop);
 					
 
 					// The shadow moves by width * sin(45°) on both axes. A width of 10 shifts it
@@ -322,7 +323,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
 					
 					spriteBatch.DrawString(this.font, newText, this.Position + textPosition, this.color * MathHelper.Clamp(this.Opacity, 0f, 1f), 0f, this.origin, 1f, SpriteEffects.None, MathHelper.Clamp(this.zIndex * 0.0001f, 0f, 1f));
                 }
-                else
+                else if (!string.IsNullOrEmpty(this.text))
                     throw new Exception("Text and Font must be set first.");
             }
         }

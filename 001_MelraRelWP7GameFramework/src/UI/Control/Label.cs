@@ -31,7 +31,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 // Measurement needs a font. Text set before Font is measured when the font is
                 // assigned.
                 text = value;
-                if (Font != null)
+                if (Font != null && value != null)
                 {
                     textSize = Font.MeasureString(value);
                     InitSize((int)textSize.X, (int)textSize.Y);
@@ -46,7 +46,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 this.font = value;
                 // Only non-empty text is measured. An empty or null Text leaves the size as it
                 // was.
-                if (!string.IsNullOrEmpty(Text))
+                if (value != null && !string.IsNullOrEmpty(Text))
                 {
                     textSize = value.MeasureString(Text);
                     InitSize((int)textSize.X, (int)textSize.Y);
@@ -85,8 +85,9 @@ namespace MelraRel.WP7.GameFramework.UI.Control
             {
                 this.background = value;
                 // Grows the control to at least the texture's size. A texture smaller than the
-                // text never shrinks it.
-                InitSize(value.Width, value.Height);
+                // text never shrinks it, and null only removes the background.
+                if (value != null)
+                    InitSize(value.Width, value.Height);
             }
         }
         /// <summary>
@@ -164,14 +165,14 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 if (!string.IsNullOrEmpty(text) && font != null)
                 {
                     Vector2 textPosition = Vector2.Zero;
-                    // Alignment works inside the size minus padding. For example, height 60 with 5
-                    // top and 5 bottom padding gives a canvas height of 50, so 20-high text is
-                    // centred at Y = 15.
+                    // Alignment works inside the size minus padding, a canvas that starts at the
+                    // left and top padding. For example, height 60 with 5 top and 5 bottom padding
+                    // gives a canvas height of 50, so 20-high text is centred at Y = 5 + 15 = 20.
                     Vector2 canvasSize = new Vector2(width - PaddingLeft - PaddingRight, height - PaddingTop - PaddingBottom);
                     switch (alignment)
                     {
                         case AlignmentType.Left:
-                            textPosition = new Vector2(PaddingLeft, (canvasSize.Y - textSize.Y) / 2);
+                            textPosition = new Vector2(0, (canvasSize.Y - textSize.Y) / 2);
                             break;
                         case AlignmentType.Center:
                             textPosition = (canvasSize - textSize) / 2;
@@ -180,16 +181,16 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                             textPosition = new Vector2(canvasSize.X - textSize.X, (canvasSize.Y - textSize.Y) / 2);
                             break;
                         case AlignmentType.TopLeft:
-                            textPosition = new Vector2(PaddingLeft, PaddingTop);
+                            textPosition = Vector2.Zero;
                             break;
                         case AlignmentType.TopMiddle:
-                            textPosition = new Vector2((canvasSize.X - textSize.X) / 2, PaddingTop);
+                            textPosition = new Vector2((canvasSize.X - textSize.X) / 2, 0);
                             break;
                         case AlignmentType.TopRight:
-                            textPosition = new Vector2(canvasSize.X - textSize.X, PaddingTop);
+                            textPosition = new Vector2(canvasSize.X - textSize.X, 0);
                             break;
                         case AlignmentType.BottomLeft:
-                            textPosition = new Vector2(PaddingLeft, canvasSize.Y - textSize.Y);
+                            textPosition = new Vector2(0, canvasSize.Y - textSize.Y);
                             break;
                         case AlignmentType.BottomMiddle:
                             textPosition = new Vector2((canvasSize.X - textSize.X) / 2, canvasSize.Y - textSize.Y);
@@ -201,6 +202,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                             textPosition = (canvasSize - textSize) / 2;
                             break;
                     }
+                    textPosition += new Vector2(PaddingLeft, PaddingTop);
                     if (textShadowWidth > 0)
                     {
                         // The shadow sits at 45° with diagonal length equal to the width, about

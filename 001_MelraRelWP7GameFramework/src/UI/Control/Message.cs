@@ -64,7 +64,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 text = value;
                 // Size is only measured once both text and font are set. Whichever of the two is
                 // assigned second triggers the measurement.
-                if (Font != null)
+                if (Font != null && value != null)
                 {
                     textSize = Font.MeasureString(value);
                     InitSize((int)textSize.X, (int)textSize.Y);
@@ -116,7 +116,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
             set
             {
                 this.font = value;
-                if (!string.IsNullOrEmpty(Text))
+                if (value != null && !string.IsNullOrEmpty(Text))
                 {
                     textSize = value.MeasureString(Text);
                     InitSize((int)textSize.X, (int)textSize.Y);
@@ -135,8 +135,9 @@ namespace MelraRel.WP7.GameFramework.UI.Control
             {
                 this.background = value;
                 // Grows the control to at least the texture's size. A smaller texture never
-                // shrinks it.
-                InitSize(value.Width, value.Height);
+                // shrinks it, and null only removes the background.
+                if (value != null)
+                    InitSize(value.Width, value.Height);
             }
         }
         public bool Enabled
@@ -207,7 +208,8 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 // after that frame's work, so the first frame sees exactly 0.
                 if (transitionOnTimeElapsed <= transitionOnTime.TotalMilliseconds)
                 {
-                    percentage = Convert.ToSingle(transitionOnTimeElapsed / transitionOnTime.TotalMilliseconds);
+                    // A zero transition time counts as already complete.
+                    percentage = transitionOnTime > TimeSpan.Zero ? Convert.ToSingle(transitionOnTimeElapsed / transitionOnTime.TotalMilliseconds) : 1;
                     // Position at this moment becomes stayPosition, the rest point that every
                     // slide animation interpolates toward. Set Position before the first Update.
                     if (transitionOnTimeElapsed == 0)
@@ -287,7 +289,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 {
                     // Mirrors the on-phase. Percentage runs from 0 to 1 as the message leaves its
                     // rest position.
-                    percentage = Convert.ToSingle(transitionOffTimeElapsed / transitionOffTime.TotalMilliseconds);
+                    percentage = transitionOffTime > TimeSpan.Zero ? Convert.ToSingle(transitionOffTimeElapsed / transitionOffTime.TotalMilliseconds) : 1;
                     if (animation != MessageAnimation.Static)
                     {
                         if ((animation & MessageAnimation.Fade) == MessageAnimation.Fade)
@@ -349,14 +351,14 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                 if (!string.IsNullOrEmpty(text) && font != null)
                 {
                     Vector2 textPosition = Vector2.Zero;
-                    // The canvas is the control size minus padding. For example, width 200 with 10
-                    // padding on each side gives 180. Centring text 100 wide then gives X = (180 −
-                    // 100) / 2 = 40.
+                    // The canvas is the control size minus padding, starting at the left and top
+                    // padding. For example, width 200 with 10 padding on each side gives 180.
+                    // Centring text 100 wide then gives X = 10 + (180 − 100) / 2 = 50.
                     Vector2 canvasSize = new Vector2(width - PaddingLeft - PaddingRight, height - PaddingTop - PaddingBottom);
                     switch (alignment)
                     {
                         case AlignmentType.Left:
-                            textPosition = new Vector2(PaddingLeft, (canvasSize.Y - textSize.Y) / 2);
+                            textPosition = new Vector2(0, (canvasSize.Y - textSize.Y) / 2);
                             break;
                         case AlignmentType.Center:
                             textPosition = (canvasSize - textSize) / 2;
@@ -365,16 +367,16 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                             textPosition = new Vector2(canvasSize.X - textSize.X, (canvasSize.Y - textSize.Y) / 2);
                             break;
                         case AlignmentType.TopLeft:
-                            textPosition = new Vector2(PaddingLeft, PaddingTop);
+                            textPosition = Vector2.Zero;
                             break;
                         case AlignmentType.TopMiddle:
-                            textPosition = new Vector2((canvasSize.X - textSize.X) / 2, PaddingTop);
+                            textPosition = new Vector2((canvasSize.X - textSize.X) / 2, 0);
                             break;
                         case AlignmentType.TopRight:
-                            textPosition = new Vector2(canvasSize.X - textSize.X, PaddingTop);
+                            textPosition = new Vector2(canvasSize.X - textSize.X, 0);
                             break;
                         case AlignmentType.BottomLeft:
-                            textPosition = new Vector2(PaddingLeft, canvasSize.Y - textSize.Y);
+                            textPosition = new Vector2(0, canvasSize.Y - textSize.Y);
                             break;
                         case AlignmentType.BottomMiddle:
                             textPosition = new Vector2((canvasSize.X - textSize.X) / 2, canvasSize.Y - textSize.Y);
@@ -386,6 +388,7 @@ namespace MelraRel.WP7.GameFramework.UI.Control
                             textPosition = (canvasSize - textSize) / 2;
                             break;
                     }
+                    textPosition += new Vector2(PaddingLeft, PaddingTop);
                     if (textShadowWidth > 0)
                     {
                         // Shadow is offset at 45°: about 0.707 × width on each axis, so the

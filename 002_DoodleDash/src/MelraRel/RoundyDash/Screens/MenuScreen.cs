@@ -161,7 +161,8 @@ namespace MelraRel.RoundyDash.Screens
             AddLayer(btnLayer);
             AddLayer(logoLayer);
 
-            (Context as DoodleDashGame).BannerAd.Visible = true;
+            if ((Context as DoodleDashGame).BannerAd != null)
+                (Context as DoodleDashGame).BannerAd.Visible = true;
 
             base.LoadContent();
 

@@ -76,7 +76,8 @@ namespace MelraRel.RoundyDash.Screens
             AddLayer(backgroundLayer);
             AddLayer(buttonLayer);
 
-            (Context as DoodleDashGame).BannerAd.Visible = false;
+            if ((Context as DoodleDashGame).BannerAd != null)
+                (Context as DoodleDashGame).BannerAd.Visible = false;
 
             base.LoadContent();
         }
@@ -107,7 +108,8 @@ namespace MelraRel.RoundyDash.Screens
 
         void button_yes_Released(object sender, EventArgs e)
         {
-            (Context as DoodleDashGame).BannerAd.Visible = true;
+            if ((Context as DoodleDashGame).BannerAd != null)
+                (Context as DoodleDashGame).BannerAd.Visible = true;
             (Context as DoodleDashGame).Exit();
         }
 
@@ -139,7 +141,8 @@ namespace MelraRel.RoundyDash.Screens
 
         void button_no_Released(object sender, EventArgs e)
         {
-            (Context as DoodleDashGame).BannerAd.Visible = true;
+            if ((Context as DoodleDashGame).BannerAd != null)
+                (Context as DoodleDashGame).BannerAd.Visible = true;
             ExitScreen();
         }
 
@@ -149,7 +152,8 @@ namespace MelraRel.RoundyDash.Screens
             // Cancelling keeps the back press from going on to any further handling, so it only
             // closes this prompt.
             e.Cancel = true;
-            (Context as DoodleDashGame).BannerAd.Visible = true;
+            if ((Context as DoodleDashGame).BannerAd != null)
+                (Context as DoodleDashGame).BannerAd.Visible = true;
             ExitScreen();
         }
     }
