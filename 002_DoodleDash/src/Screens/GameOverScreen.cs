@@ -64,30 +64,30 @@ namespace DoodleDash.Screens
 		protected override void LoadContent()
 		{
 			this.bgContentManager = (base.Context as DoodleDashGame).BackgroundContent;
-			GameMode state = StateManager.Current.GetState<GameMode>("Mode");
-			this.current = Leaderboard.Current.GetLatest(state);
-			GameData highest = Leaderboard.Current.GetHighest(state);
+			GameMode mode = StateManager.Current.GetState<GameMode>("Mode");
+			this.current = Leaderboard.Current.GetLatest(mode);
+			GameData highest = Leaderboard.Current.GetHighest(mode);
 			base.BackKeyPressed += new EventHandler<CancelEventArgs>(this.GameoverScreen_BackKeyPressed);
 			// Higher ZIndex draws on top. The background is at 1, the buttons at 2, the name box
 			// at 3 and the record badge at 4.
-			Layer layer = new Layer
+			Layer backgroundLayer = new Layer
 			{
 				ZIndex = 1
 			};
-			Layer layer2 = new Layer
+			Layer buttonLayer = new Layer
 			{
 				ZIndex = 2
 			};
-			Layer layer3 = new Layer
+			Layer nameLayer = new Layer
 			{
 				ZIndex = 3
 			};
-			Layer layer4 = new Layer
+			Layer recordLayer = new Layer
 			{
 				ZIndex = 4
 			};
 			this.highScorefont = this.bgContentManager.Get<SpriteFont>("Shared", "highscoreFont");
-			layer.AddChild(new Background
+			backgroundLayer.AddChild(new Background
 			{
 				Image = base.Get<Texture2D>("Shared", "Bg_GameOver")
 			});
@@ -105,25 +105,25 @@ namespace DoodleDash.Screens
 			this.input_name.Position = new Vector2(353f, 217f);
 			this.input_name.Text = this.current.Nickname;
 			this.input_name.TextChanged += new EventHandler<TextChangeEventArgs>(this.input_name_TextChanged);
-			layer3.AddChild(this.input_name);
+			nameLayer.AddChild(this.input_name);
 			this.button_retry = new Button();
 			this.button_retry.Background = base.Get<Texture2D>("Shared", "Button_Again");
 			this.button_retry.Position = new Vector2(194f, 299f);
 			this.button_retry.Pressed += new EventHandler<TouchEventArgs>(this.button_retry_Pressed);
 			this.button_retry.Released += new EventHandler<TouchEventArgs>(this.button_retry_Released);
-			layer2.AddChild(this.button_retry);
+			buttonLayer.AddChild(this.button_retry);
 			this.button_menu = new Button();
 			this.button_menu.Background = base.Get<Texture2D>("Shared", "Button_Menu");
 			this.button_menu.Position = new Vector2(507f, 299f);
 			this.button_menu.Pressed += new EventHandler<TouchEventArgs>(this.button_menu_Pressed);
 			this.button_menu.Released += new EventHandler<TouchEventArgs>(this.button_menu_Released);
-			layer2.AddChild(this.button_menu);
+			buttonLayer.AddChild(this.button_menu);
 			this.button_submit = new Button();
 			this.button_submit.Background = base.Get<Texture2D>("Shared", "Button_Submit");
 			this.button_submit.Position = new Vector2(541f, 212f);
 			this.button_submit.Pressed += new EventHandler<TouchEventArgs>(this.button_submit_Pressed);
 			this.button_submit.Released += new EventHandler<TouchEventArgs>(this.button_submit_Released);
-			layer2.AddChild(this.button_submit);
+			buttonLayer.AddChild(this.button_submit);
 			this.currentScoreNum = new ImageNumbers();
 			this.currentScoreNum.Texture = base.Get<Texture2D>("Shared", "Figure1");
 			this.currentScoreNum.Position = new Vector2(358f, 158f);
@@ -151,11 +151,11 @@ namespace DoodleDash.Screens
 			{
 				this.NewRecord.Visible = false;
 			}
-			layer4.AddChild(this.NewRecord);
-			base.AddLayer(layer);
-			base.AddLayer(layer2);
-			base.AddLayer(layer3);
-			base.AddLayer(layer4);
+			recordLayer.AddChild(this.NewRecord);
+			base.AddLayer(backgroundLayer);
+			base.AddLayer(buttonLayer);
+			base.AddLayer(nameLayer);
+			base.AddLayer(recordLayer);
 			base.LoadContent();
 		}
 
