@@ -28,12 +28,12 @@ namespace DoodleDash
         DoodleState state;
         DoodleState lastState;
 
-        int frameCount;
+        int jumpFrame;
 
         GamePlayScreen Gps;
         int JumpGapTerrianHigh;
         float gameOver_t;
-        int framcount;
+        int rollFrame;
         #endregion
 
         #region --Public fields
@@ -158,14 +158,14 @@ namespace DoodleDash
                     // 0.33 for a 33 ms frame.
                     record_t += elapsedTime.Milliseconds * 0.01f;
                     //起跳或者退出眨眼
-                    if (state == DoodleState.Jumping && frameCount == 0)
+                    if (state == DoodleState.Jumping && jumpFrame == 0)
                     {
                         if (CurrentFrame.X == 0 && Direction.Y == -1)
                             CurrentFrame = new Point(0, 0);
                         if (CurrentFrame.X == 4 && Direction.Y == 1)
                             CurrentFrame = new Point(9, 0);
 
-                        frameCount++;
+                        jumpFrame++;
                     }
                     //匀速切换
                     if (state == DoodleState.Jumping)
@@ -203,12 +203,12 @@ namespace DoodleDash
                         else if (record_t >= elapsedTime.Milliseconds * 0.01f)
                         {
                             record_t = 0;
-                            frameCount++;
-                            if (frameCount == 10)
+                            jumpFrame++;
+                            if (jumpFrame == 10)
                             {
-                                frameCount = 2;
+                                jumpFrame = 2;
                             }
-                            CurrentFrame = new Point(frameCount, 0);
+                            CurrentFrame = new Point(jumpFrame, 0);
                         }
                     }
 
@@ -461,10 +461,8 @@ namespace DoodleDash
                     if (CurrentFrame.X == 2)
                         IsFrameLoop = false;
 
-                    float temp;
-                    temp = Position.Y;
                     if (!StateManager.Current.GetState<bool>(S.Pause))
-                        Position = new Vector2(Config.DOODLE_X, temp + (Speed + G * gameOver_t) * elapsedTime.Milliseconds * 0.001f);
+                        Position = new Vector2(Config.DOODLE_X, Position.Y + (Speed + G * gameOver_t) * elapsedTime.Milliseconds * 0.001f);
                     if (Position.Y >= 480)
                         StateManager.Current.SetState(S.GameState, GameState.Gameover);
                 }
@@ -491,18 +489,18 @@ namespace DoodleDash
                     }
 
                     // Frame 1 is where Change(Rolling) starts. Once CurrentFrame leaves it,
-                    // framcount advances one frame per update and overrides the frame.
+                    // rollFrame advances one frame per update and overrides the frame.
                     if (CurrentFrame.X == 1)
                     {
-                        framcount = CurrentFrame.X;
+                        rollFrame = CurrentFrame.X;
                     }
                     else
                     {
-                        framcount++;
-                        CurrentFrame = new Point(framcount, 0);
+                        rollFrame++;
+                        CurrentFrame = new Point(rollFrame, 0);
                     }
                     // Reaching frame 9 ends the roll.
-                    if (framcount == 9)
+                    if (rollFrame == 9)
                     {
                         Change(DoodleState.Running);
                     }
@@ -590,7 +588,7 @@ namespace DoodleDash
                     CollisionOffsetRight = 3;
                     CurrentFrame = new Point(0, 0);
                     IsFrameLoop = false;
-                    frameCount = 0;
+                    jumpFrame = 0;
                     break;
                 case DoodleState.Falling:
                     StateManager.Current.SetState(S.DoodleState, DoodleState.Falling);
@@ -627,7 +625,7 @@ namespace DoodleDash
                     StateManager.Current.SetState(S.DoodleState, DoodleState.Rolling);
                     // 200 ms per frame, but the Rolling branch of Update steps frames itself.
                     TimeSpanPerFrame = TimeSpan.FromTicks(2000000);
-                    framcount = 0;
+                    rollFrame = 0;
                     FrameSize = new Point(50, 70);
                     CollisionOffsetLeft = 3;
                     CollisionOffsetRight = 3;
@@ -696,7 +694,7 @@ namespace DoodleDash
                 case "terrian1":
                     if (Gps.terrian1.Positions.Count > 0)
                     {
-                        if ((Position.X >= Gps.terrian1.Positions[0].X + ((Element)Gps.terrian1).Width) || (Gps.terrian1.Positions[0].X >= 0))
+                        if ((Position.X >= Gps.terrian1.Positions[0].X + Gps.terrian1.Width) || (Gps.terrian1.Positions[0].X >= 0))
                         {
                             // JumpGapTerrianHigh is captured only once per jump; Jump() resets it
                             // to 0.
@@ -715,7 +713,7 @@ namespace DoodleDash
                 case "terrian2":
                     if (Gps.terrian2.Positions.Count > 0)
                     {
-                        if ((Position.X >= Gps.terrian2.Positions[0].X + ((Element)Gps.terrian2).Width) || (Gps.terrian2.Positions[0].X >= 0))
+                        if ((Position.X >= Gps.terrian2.Positions[0].X + Gps.terrian2.Width) || (Gps.terrian2.Positions[0].X >= 0))
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
@@ -732,7 +730,7 @@ namespace DoodleDash
                 case "terrian3":
                     if (Gps.terrian3.Positions.Count > 0)
                     {
-                        if ((Position.X >= (Gps.terrian3.Positions[0].X + ((Element)Gps.terrian3).Width)) || (Gps.terrian3.Positions[0].X >= 0))
+                        if ((Position.X >= (Gps.terrian3.Positions[0].X + Gps.terrian3.Width)) || (Gps.terrian3.Positions[0].X >= 0))
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
@@ -749,7 +747,7 @@ namespace DoodleDash
                 case "terrian4":
                     if (Gps.terrian4.Positions.Count > 0)
                     {
-                        if ((Position.X >= (Gps.terrian4.Positions[0].X + ((Element)Gps.terrian4).Width)) || (Gps.terrian4.Positions[0].X >= 0))
+                        if ((Position.X >= (Gps.terrian4.Positions[0].X + Gps.terrian4.Width)) || (Gps.terrian4.Positions[0].X >= 0))
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
@@ -766,7 +764,7 @@ namespace DoodleDash
                 case "terrian5":
                     if (Gps.terrian5.Positions.Count > 0)
                     {
-                        if ((Position.X >= (Gps.terrian5.Positions[0].X + ((Element)Gps.terrian5).Width)) || (Gps.terrian5.Positions[0].X >= 0))
+                        if ((Position.X >= (Gps.terrian5.Positions[0].X + Gps.terrian5.Width)) || (Gps.terrian5.Positions[0].X >= 0))
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
@@ -783,7 +781,7 @@ namespace DoodleDash
                 case "terrian6":
                     if (Gps.terrian6.Positions.Count > 0)
                     {
-                        if ((Position.X >= (Gps.terrian6.Positions[0].X + ((Element)Gps.terrian6).Width)) || (Gps.terrian6.Positions[0].X >= 0))
+                        if ((Position.X >= (Gps.terrian6.Positions[0].X + Gps.terrian6.Width)) || (Gps.terrian6.Positions[0].X >= 0))
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
@@ -802,7 +800,7 @@ namespace DoodleDash
                 case "terrian9":
                     if (Gps.terrian9.Positions.Count > 0)
                     {
-                        if ((Position.X >= (Gps.terrian9.Positions[0].X + ((Element)Gps.terrian9).Width)) || Gps.terrian9.Positions[0].X >= 0)
+                        if ((Position.X >= (Gps.terrian9.Positions[0].X + Gps.terrian9.Width)) || Gps.terrian9.Positions[0].X >= 0)
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
