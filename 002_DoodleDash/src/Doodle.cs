@@ -121,7 +121,7 @@ namespace DoodleDash
             FrameSize = new Point(50, 70);
             CurrentFrame = new Point(0, 0);
             SheetSize = new Point(7, 1);
-            referencePosition = new Vector2(133, 350);
+            referencePosition = new Vector2(Config.DOODLE_X, Config.DOODLE_MAX_Y);
             // Starts one sprite width off the left edge at ground height; referencePosition
             // already holds the on-screen point (DOODLE_X, DOODLE_MAX_Y).
             Position = new Vector2(-width, Config.DOODLE_MAX_Y);

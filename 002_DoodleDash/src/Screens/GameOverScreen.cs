@@ -57,7 +57,7 @@ namespace DoodleDash.Screens
 			// 400.
 			if ((base.Context as DoodleDashGame).BannerAd != null)
 			{
-				(base.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(((base.Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - 480) / 2, (base.Context as DoodleDashGame).Graphics.PreferredBackBufferHeight - 80, 480, 80);
+				(base.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(((base.Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - Config.AD_WIDTH) / 2, (base.Context as DoodleDashGame).Graphics.PreferredBackBufferHeight - Config.AD_HEIGHT, Config.AD_WIDTH, Config.AD_HEIGHT);
 			}
 		}
 

@@ -34,7 +34,7 @@ namespace DoodleDash.Screens
             // places it at (160, 400).
             if ((this.Context as DoodleDashGame).BannerAd != null)
             {
-                (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(((this.Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - 480) / 2, (this.Context as DoodleDashGame).Graphics.PreferredBackBufferHeight - 80, 480, 80);
+                (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(((this.Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - Config.AD_WIDTH) / 2, (this.Context as DoodleDashGame).Graphics.PreferredBackBufferHeight - Config.AD_HEIGHT, Config.AD_WIDTH, Config.AD_HEIGHT);
             }
         }
 

@@ -84,7 +84,7 @@ namespace DoodleDash.Screens
             // The ad banner takes the top strip, 480 by 80 px.
             if ((this.Context as DoodleDashGame).BannerAd != null)
             {
-                (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(0, 0, 480, 80);
+                (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(0, 0, Config.AD_WIDTH, Config.AD_HEIGHT);
             }
         }
         /// <summary>
@@ -206,7 +206,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<int>("Score", 0);
                 // The run starts at 360 px/s moving left. -1 for the combination index means none
                 // has been chosen.
-                StateManager.Current.SetState<Vector2>("Speed",new Vector2(360f, 0));
+                StateManager.Current.SetState<Vector2>("Speed",new Vector2(Config.INITIAL_GROUND_SPEED, 0));
                 StateManager.Current.SetState<Vector2>("Direction", new Vector2(-1, 0));
                 StateManager.Current.SetState<int>("SpeedUpTimes", 0);
                 StateManager.Current.SetState<int>("SceneSwitchTimes", 0);
@@ -401,7 +401,7 @@ namespace DoodleDash.Screens
                 // already seen, terrain is laid at once; otherwise the tip flags are reset. Either
                 // way the state moves to Playing in this same update.
                 case GameState.Start:
-                    doodle.Position=new Vector2(133, 350);
+                    doodle.Position=new Vector2(Config.DOODLE_X, Config.DOODLE_MAX_Y);
                     doodle.Change(DoodleState.Running);
                     if (StateManager.Current.GetState<bool>("FirstPressed") && StateManager.Current.GetState<bool>("FirstHigherPressed"))
                     {
@@ -473,14 +473,14 @@ namespace DoodleDash.Screens
                     if (StateManager.Current.GetState<int>("JumpTime") == 2 || StateManager.Current.GetState<int>("JumpTime") == 3)
                     {
                         //判断改变跳跃高度
-                        if (doodle.Position.Y <= 290 - (StateManager.Current.GetState<int>("DoodleTerrianHigh") - 74) && StateManager.Current.GetState<bool>("Pressed"))
+                        if (doodle.Position.Y <= 290 - (StateManager.Current.GetState<int>("DoodleTerrianHigh") - Config.TERRIAN1OR3_HIGH) && StateManager.Current.GetState<bool>("Pressed"))
                         {
                             StateManager.Current.SetState<bool>("FirstHigherPressed", true);
                         }
                     }
                     // Reaching the ceiling while held forces a release, which caps how high a hold
                     // can carry the doodle.
-                    if (doodle.Position.Y <= 290 - (StateManager.Current.GetState<int>("DoodleTerrianHigh") - 74) && StateManager.Current.GetState<bool>("Pressed"))
+                    if (doodle.Position.Y <= 290 - (StateManager.Current.GetState<int>("DoodleTerrianHigh") - Config.TERRIAN1OR3_HIGH) && StateManager.Current.GetState<bool>("Pressed"))
                     {
                         GamePlayScreen_Released(this, TouchEventArgs.Empty);
                     }
@@ -560,12 +560,12 @@ namespace DoodleDash.Screens
                         }
 
                         //每2000距离，速度增加，最大为660
-                        if (speed.X < 660 && journey >= (speedUpTimes + 1) * 2000)
+                        if (speed.X < Config.GROUND_SPEED_MAX && journey >= (speedUpTimes + 1) * Config.DISTANCE_PER_ACCELERATION)
                         {
                             flag = true;
                             speedUpTimes++;
                             StateManager.Current.SetState<int>("SpeedUpTimes", speedUpTimes);
-                            speed = speed + new Vector2(20, 0);
+                            speed = speed + new Vector2(Config.GROUND_SPEED_INCREMENT, 0);
                             // Pieces scroll at their own Speed, so every terrain sprite must get
                             // the new value.
                             terrian1.Speed = speed.X;
@@ -647,7 +647,7 @@ namespace DoodleDash.Screens
                     {
                         // During the tip phase this leaves 74 at the end of each frame. The tip
                         // branch writes terrian8's height again before the next ceiling check.
-                        StateManager.Current.SetState<int>("DoodleTerrianHigh", 74);
+                        StateManager.Current.SetState<int>("DoodleTerrianHigh", Config.TERRIAN1OR3_HIGH);
                     }
                     break;
                 case GameState.Pause:
@@ -741,11 +741,11 @@ namespace DoodleDash.Screens
                 // The gap is the distance covered in 0.77 s above 500 px/s, or in 0.84 s
                 // otherwise. For example, at 360 px/s it is 302.4 px, and at 600 px/s it is 462
                 // px.
-                distance = speed * 700 * 0.001f * 1.1f;
+                distance = speed * Config.DOODLE_HALF_HANG_TIME * 0.001f * 1.1f;
             }
             else
             {
-                distance = speed * 700 * 0.001f * 1.2f;
+                distance = speed * Config.DOODLE_HALF_HANG_TIME * 0.001f * 1.2f;
             }
             Random random = RandomManager.Current;
             for (int i = 0; i < 5; i++)
@@ -988,11 +988,11 @@ namespace DoodleDash.Screens
             // HandleTerrian uses 500 as its threshold.
             if (speed > 540)
             {
-                distance = speed * 700 * 0.001f * 1.1f;
+                distance = speed * Config.DOODLE_HALF_HANG_TIME * 0.001f * 1.1f;
             }
             else
             {
-                distance = speed * 700 * 0.001f * 1.2f;
+                distance = speed * Config.DOODLE_HALF_HANG_TIME * 0.001f * 1.2f;
             }
             Random random = RandomManager.Current;
             // New pieces are generated only when three or fewer tiles of types 1 to 6 remain
@@ -1212,8 +1212,8 @@ namespace DoodleDash.Screens
                 // every 5000. After that the spacing is 11000 and 8000.
                 if ((int)(StateManager.Current.GetState<float>("Journey") / 10) < 1500)
                 {
-                    lifeStandard = 8000;
-                    starStandard = 5000;
+                    lifeStandard = Config.DISTANCE_PER_LIFE;
+                    starStandard = Config.DISTANCE_PER_STAR;
                 }
                 else
                 {
@@ -1337,7 +1337,7 @@ namespace DoodleDash.Screens
                         float journey = StateManager.Current.GetState<float>("Journey");
                         // A fixed combination is used on piece 3 once Journey exceeds 6400 and at
                         // least 3000 px have passed since the last one.
-                        if (journey > 6400 && superObsDistance > 3000)
+                        if (journey > Config.NONE_SUPER_OBSTRUCTION_DISTANCE && superObsDistance > Config.DISTANCE_PER_SUPER_OBSTRUCTION)
                         {
                             if (index == -1)
                             {
@@ -1557,7 +1557,7 @@ namespace DoodleDash.Screens
                     // the contact surface in collisionPositions[0], raised by 45 or 50 px
                     // depending on the piece type. While "DeayOfJump" is set this snap is skipped,
                     // so a dying jump is not pulled back onto the ground.
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 45);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 45);
                 }
                 // Obstacles are checked only after landing on pieces 1 to 6, or while in the air.
                 // Pieces 8 and 9 never receive obstacles from the generator, so they skip this
@@ -1573,7 +1573,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 45);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 45);
                 }
                 ObsDetectCollision();
             }
@@ -1586,7 +1586,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 50);
                 }
                 ObsDetectCollision();
             }
@@ -1599,7 +1599,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 50);
                 }
                 ObsDetectCollision();
             }
@@ -1612,7 +1612,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 50);
                 }
                 ObsDetectCollision();
             }
@@ -1625,7 +1625,7 @@ namespace DoodleDash.Screens
                StateManager.Current.SetState<bool>("JumpIng", false);
                if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 45);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 45);
                 }
                ObsDetectCollision();
             }
@@ -1638,7 +1638,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 50);
                 }
             }
             else if (doodle.DetectCollision(terrian9, out collisionPositions))
@@ -1650,7 +1650,7 @@ namespace DoodleDash.Screens
                 StateManager.Current.SetState<bool>("JumpIng", false);
                 if (!StateManager.Current.GetState<bool>("DeayOfJump"))
                 {
-                    doodle.Position = new Vector2(133, collisionPositions[0].Y - 50);
+                    doodle.Position = new Vector2(Config.DOODLE_X, collisionPositions[0].Y - 50);
                 }
             }
             else if (StateManager.Current.GetState<DoodleState>("DoodleState") != DoodleState.Running)
@@ -1821,7 +1821,7 @@ namespace DoodleDash.Screens
                 // past the run column at 133. Otherwise its second tile is used, or 0 when there
                 // is none. A first tile with negative X that still covers the column gives a
                 // negative value, which is the smallest candidate.
-                if (terrian1.Positions[0].X > 0 || terrian1.Positions[0].X + terrian1.Width > 133)
+                if (terrian1.Positions[0].X > 0 || terrian1.Positions[0].X + terrian1.Width > Config.DOODLE_X)
                 {
                     temp[0] = terrian1.Positions[0].X;
                 }
@@ -1836,7 +1836,7 @@ namespace DoodleDash.Screens
             }
             if (terrian2.Positions.Count > 0)
             {
-                if (terrian2.Positions[0].X > 0 || terrian2.Positions[0].X + terrian2.Width > 133)
+                if (terrian2.Positions[0].X > 0 || terrian2.Positions[0].X + terrian2.Width > Config.DOODLE_X)
                 {
                     temp[1] = terrian2.Positions[0].X;
                 }
@@ -1851,7 +1851,7 @@ namespace DoodleDash.Screens
             }
             if (terrian3.Positions.Count > 0)
             {
-                if (terrian3.Positions[0].X > 0 || terrian3.Positions[0].X + terrian3.Width > 133)
+                if (terrian3.Positions[0].X > 0 || terrian3.Positions[0].X + terrian3.Width > Config.DOODLE_X)
                 {
                     temp[2] = terrian3.Positions[0].X;
                 }
@@ -1866,7 +1866,7 @@ namespace DoodleDash.Screens
             }
             if (terrian5.Positions.Count > 0)
             {
-                if (terrian5.Positions[0].X > 0 || terrian5.Positions[0].X + terrian5.Width > 133)
+                if (terrian5.Positions[0].X > 0 || terrian5.Positions[0].X + terrian5.Width > Config.DOODLE_X)
                 {
                     temp[4] = terrian5.Positions[0].X;
                 }
@@ -1881,7 +1881,7 @@ namespace DoodleDash.Screens
             }
             if (terrian4.Positions.Count > 0)
             {
-                if (terrian4.Positions[0].X > 0 || terrian4.Positions[0].X + terrian4.Width > 133)
+                if (terrian4.Positions[0].X > 0 || terrian4.Positions[0].X + terrian4.Width > Config.DOODLE_X)
                 {
                     temp[3] = terrian4.Positions[0].X;
                 }
@@ -1896,7 +1896,7 @@ namespace DoodleDash.Screens
             }
             if (terrian6.Positions.Count > 0)
             {
-                if (terrian6.Positions[0].X > 0 || terrian6.Positions[0].X + terrian6.Width > 133)
+                if (terrian6.Positions[0].X > 0 || terrian6.Positions[0].X + terrian6.Width > Config.DOODLE_X)
                 {
                     temp[5] = terrian6.Positions[0].X;
                 }
@@ -2008,7 +2008,7 @@ namespace DoodleDash.Screens
             {
                 if ((this.Context as DoodleDashGame).BannerAd != null)
                 {
-                    (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(0, 0, 480, 80);
+                    (this.Context as DoodleDashGame).BannerAd.DisplayRectangle = new Rectangle(0, 0, Config.AD_WIDTH, Config.AD_HEIGHT);
                 }
                 StateManager.Current.SetState<GameState>("GameState", GameState.Playing);
             }

@@ -62,7 +62,7 @@ namespace MelraRel.RoundyDash.Screens
             if ((Context as DoodleDashGame).BannerAd != null)
             {
                 (Context as DoodleDashGame).BannerAd.DisplayRectangle =
-                    new Rectangle(((Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - 480) / 2,0 ,480,80);
+                    new Rectangle(((Context as DoodleDashGame).Graphics.PreferredBackBufferWidth - Config.AD_WIDTH) / 2,0 ,Config.AD_WIDTH,Config.AD_HEIGHT);
             }
         }
 
@@ -170,7 +170,7 @@ namespace MelraRel.RoundyDash.Screens
             // flag is saved before the popup opens, so later menu loads never show it again,
             // whatever the user picks.
             if (!StateManager.Current.GetState<bool>("RateScreenShown")
-                && StateManager.Current.GetState<int>("LaunchCount") >= 5)
+                && StateManager.Current.GetState<int>("LaunchCount") >= Config.SHOWRATESCREENAFTERLAUNCHCOUNT)
             {
                 StateManager.Current.SetState("RateScreenShown", true);
                 Popup(new RateScreen());
