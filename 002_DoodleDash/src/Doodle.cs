@@ -134,12 +134,12 @@ namespace DoodleDash
             //如果是跳跃中
             if (state == DoodleState.Jumping || state == DoodleState.DoubleJumping)
             {
-                if (StateManager.Current.GetState<GameState>(S.GameState) == GameState.Playing)
+                if (StateManager.Current.GetState<GameState>(StateKeys.GameState) == GameState.Playing)
                 {
                     //图片切换
                     if (StateManager.Current.GetState<bool>("DoodleWudi"))
                     {
-                        if (StateManager.Current.GetState<bool>(S.HasHandObs))
+                        if (StateManager.Current.GetState<bool>(StateKeys.HasHandObs))
                         {
                             Texture = BgContentManager.Get<Texture2D>(new string[2] { "Shared", "Hurting_Jumping_DoodleDash" });
                         }
@@ -238,12 +238,12 @@ namespace DoodleDash
                         referencePosition = Position;
                     }
                     #region 降落
-                    nextTerrianHigh = StateManager.Current.GetState<int>(S.NextTerrianHigh);
-                    nowTerrianHigh = StateManager.Current.GetState<int>(S.DoodleTerrianHigh);
+                    nextTerrianHigh = StateManager.Current.GetState<int>(StateKeys.NextTerrianHigh);
+                    nowTerrianHigh = StateManager.Current.GetState<int>(StateKeys.DoodleTerrianHigh);
 
                     // Lands on the current piece's height while still over it, otherwise on the
                     // next piece's height.
-                    if (StateManager.Current.GetState<bool>(S.NowTerrian))
+                    if (StateManager.Current.GetState<bool>(StateKeys.NowTerrian))
                     {
                         needTerrianHigh = nowTerrianHigh;
                     }
@@ -278,25 +278,25 @@ namespace DoodleDash
                                     // With DeayOfJump set, the state stays Jumping. On the next
                                     // update Direction.Y is 0, so Speed is 0 and the Speed <= 0
                                     // step turns it downward again.
-                                    if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                     {
                                         // A roll queued by Gun() is taken on landing. Clearing
                                         // NextTerrianHigh and WillGun makes it fire once.
-                                        if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                        if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                         {
                                             Change(DoodleState.Running);
                                         }
                                         else
                                         {
-                                            StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                            StateManager.Current.SetState(S.WillGun, false);
+                                            StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                            StateManager.Current.SetState(StateKeys.WillGun, false);
                                             Change(DoodleState.Rolling);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    StateManager.Current.SetState(S.DeayOfJump, true);
+                                    StateManager.Current.SetState(StateKeys.DeayOfJump, true);
                                 }
                             }
                             else
@@ -305,16 +305,16 @@ namespace DoodleDash
                                 referenceSpeed.Y = Speed = 0;
                                 Direction = Vector2.Zero;
                                 t = 0;
-                                if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                 {
-                                    if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                     {
                                         Change(DoodleState.Running);
                                     }
                                     else
                                     {
-                                        StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                        StateManager.Current.SetState(S.WillGun, false);
+                                        StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                        StateManager.Current.SetState(StateKeys.WillGun, false);
                                         Change(DoodleState.Rolling);
                                     }
                                 }
@@ -335,23 +335,23 @@ namespace DoodleDash
                                     referenceSpeed.Y = Speed = 0;
                                     Direction = Vector2.Zero;
                                     t = 0;
-                                    if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                     {
-                                        if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                        if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                         {
                                             Change(DoodleState.Running);
                                         }
                                         else
                                         {
-                                            StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                            StateManager.Current.SetState(S.WillGun, false);
+                                            StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                            StateManager.Current.SetState(StateKeys.WillGun, false);
                                             Change(DoodleState.Rolling);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    StateManager.Current.SetState(S.DeayOfJump, true);
+                                    StateManager.Current.SetState(StateKeys.DeayOfJump, true);
                                 }
                             }
                             else
@@ -360,16 +360,16 @@ namespace DoodleDash
                                 referenceSpeed.Y = Speed = 0;
                                 Direction = Vector2.Zero;
                                 t = 0;
-                                if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                 {
-                                    if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                     {
                                         Change(DoodleState.Running);
                                     }
                                     else
                                     {
-                                        StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                        StateManager.Current.SetState(S.WillGun, false);
+                                        StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                        StateManager.Current.SetState(StateKeys.WillGun, false);
                                         Change(DoodleState.Rolling);
                                     }
                                 }
@@ -390,23 +390,23 @@ namespace DoodleDash
                                     referenceSpeed.Y = Speed = 0;
                                     Direction = Vector2.Zero;
                                     t = 0;
-                                    if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                     {
-                                        if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                        if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                         {
                                             Change(DoodleState.Running);
                                         }
                                         else
                                         {
-                                            StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                            StateManager.Current.SetState(S.WillGun, false);
+                                            StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                            StateManager.Current.SetState(StateKeys.WillGun, false);
                                             Change(DoodleState.Rolling);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    StateManager.Current.SetState(S.DeayOfJump, true);
+                                    StateManager.Current.SetState(StateKeys.DeayOfJump, true);
                                 }
                             }
                             else
@@ -415,16 +415,16 @@ namespace DoodleDash
                                 referenceSpeed.Y = Speed = 0;
                                 Direction = Vector2.Zero;
                                 t = 0;
-                                if (!StateManager.Current.GetState<bool>(S.DeayOfJump))
+                                if (!StateManager.Current.GetState<bool>(StateKeys.DeayOfJump))
                                 {
-                                    if (!StateManager.Current.GetState<bool>(S.WillGun))
+                                    if (!StateManager.Current.GetState<bool>(StateKeys.WillGun))
                                     {
                                         Change(DoodleState.Running);
                                     }
                                     else
                                     {
-                                        StateManager.Current.SetState(S.NextTerrianHigh, 0);
-                                        StateManager.Current.SetState(S.WillGun, false);
+                                        StateManager.Current.SetState(StateKeys.NextTerrianHigh, 0);
+                                        StateManager.Current.SetState(StateKeys.WillGun, false);
                                         Change(DoodleState.Rolling);
                                     }
                                 }
@@ -443,7 +443,7 @@ namespace DoodleDash
                 if (StateManager.Current.GetState<bool>("DeayOfFall"))
                 {
                     // Paused frames do not move the sprite but still count toward gameOver_t.
-                    if (!StateManager.Current.GetState<bool>(S.Pause))
+                    if (!StateManager.Current.GetState<bool>(StateKeys.Pause))
                         Position += new Vector2(0, 3);
 
                     // Holds on the last of the nine frames instead of looping.
@@ -453,7 +453,7 @@ namespace DoodleDash
                     }
                     // 480 is the bottom edge used here; crossing it ends the game.
                     if (Position.Y >= 480)
-                        StateManager.Current.SetState(S.GameState, GameState.Gameover);
+                        StateManager.Current.SetState(StateKeys.GameState, GameState.Gameover);
                 }
                 else
                 {
@@ -461,20 +461,20 @@ namespace DoodleDash
                     if (CurrentFrame.X == 2)
                         IsFrameLoop = false;
 
-                    if (!StateManager.Current.GetState<bool>(S.Pause))
+                    if (!StateManager.Current.GetState<bool>(StateKeys.Pause))
                         Position = new Vector2(Config.DOODLE_X, Position.Y + (Speed + G * gameOver_t) * elapsedTime.Milliseconds * 0.001f);
                     if (Position.Y >= 480)
-                        StateManager.Current.SetState(S.GameState, GameState.Gameover);
+                        StateManager.Current.SetState(StateKeys.GameState, GameState.Gameover);
                 }
             }
             //如果是在滚动
             else if (state == DoodleState.Rolling)
             {
-                if (StateManager.Current.GetState<GameState>(S.GameState) == GameState.Playing)
+                if (StateManager.Current.GetState<GameState>(StateKeys.GameState) == GameState.Playing)
                 {
                     if (StateManager.Current.GetState<bool>("DoodleWudi"))
                     {
-                        if (StateManager.Current.GetState<bool>(S.HasHandObs))
+                        if (StateManager.Current.GetState<bool>(StateKeys.HasHandObs))
                         {
                             Texture = BgContentManager.Get<Texture2D>(new string[2] { "Shared", "Hurting_Rolling_DoodleDash" });
                         }
@@ -509,14 +509,14 @@ namespace DoodleDash
             //如果在跑步
             else if (state == DoodleState.Running)
             {
-                int addSpeedValue = StateManager.Current.GetState<int>(S.SpeedUpTimes);
+                int addSpeedValue = StateManager.Current.GetState<int>(StateKeys.SpeedUpTimes);
 
                 // More speed-ups shorten the run frame time from 833333 ticks (83.3 ms).
                 // SpeedUpTimes must stay below 833333 for a positive frame time.
                 TimeSpanPerFrame = TimeSpan.FromTicks(833333 - addSpeedValue);
                 if (StateManager.Current.GetState<bool>("DoodleWudi"))
                 {
-                    if (StateManager.Current.GetState<bool>(S.HasHandObs))
+                    if (StateManager.Current.GetState<bool>(StateKeys.HasHandObs))
                     {
                         Texture = BgContentManager.Get<Texture2D>(new string[2] { "Shared", "Hurting_Running_DoodleDash" });
                     }
@@ -533,7 +533,7 @@ namespace DoodleDash
             else if (state == DoodleState.Sitting)
             {
                 // Set on every update while Sitting, not only on entry.
-                StateManager.Current.SetState(S.GameState, GameState.Gameover);
+                StateManager.Current.SetState(StateKeys.GameState, GameState.Gameover);
 
                 // Holds on the last of the eight frames.
                 if (CurrentFrame == new Point(7, 0))
@@ -566,7 +566,7 @@ namespace DoodleDash
             {
                 case DoodleState.Running:
                     TimeSpanPerFrame = TimeSpan.FromTicks(833333);
-                    StateManager.Current.SetState(S.DoodleState, DoodleState.Running);
+                    StateManager.Current.SetState(StateKeys.DoodleState, DoodleState.Running);
                     FrameSize = new Point(50, 70);
                     SheetSize = new Point(7, 1);
                     Origin = new Vector2(0, 5);
@@ -578,7 +578,7 @@ namespace DoodleDash
                 case DoodleState.Jumping:
                     // 250000 ticks is 25 ms per frame over a 12-frame sheet.
                     TimeSpanPerFrame = TimeSpan.FromTicks(250000);
-                    StateManager.Current.SetState(S.DoodleState, DoodleState.Jumping);
+                    StateManager.Current.SetState(StateKeys.DoodleState, DoodleState.Jumping);
                     FrameSize = new Point(50, 70);
                     SheetSize = new Point(12, 1);
                     // Uses the height of whatever Texture is current when Change runs; Update
@@ -591,10 +591,10 @@ namespace DoodleDash
                     jumpFrame = 0;
                     break;
                 case DoodleState.Falling:
-                    StateManager.Current.SetState(S.DoodleState, DoodleState.Falling);
+                    StateManager.Current.SetState(StateKeys.DoodleState, DoodleState.Falling);
                     TimeSpanPerFrame = TimeSpan.FromTicks(33333333 / 40);
                     // Which crash sheet is used depends on DeayOfFall at the moment of the change.
-                    if (StateManager.Current.GetState<bool>(S.DeayOfFall))
+                    if (StateManager.Current.GetState<bool>(StateKeys.DeayOfFall))
                     {
                          Texture = BgContentManager.Get<Texture2D>(new string[2] { "Shared", "ZhuangSi_1" });
                         FrameSize = new Point(50, 60);
@@ -612,7 +612,7 @@ namespace DoodleDash
                     }
                     break;
                 case DoodleState.Sitting:
-                    StateManager.Current.SetState(S.DoodleState, DoodleState.Sitting);
+                    StateManager.Current.SetState(StateKeys.DoodleState, DoodleState.Sitting);
                     // 666666 ticks, about 66.7 ms per frame.
                     TimeSpanPerFrame = TimeSpan.FromTicks(33333333 / 50);
                     Texture = BgContentManager.Get<Texture2D>(new string[2] { "Shared", "ZhuangSi_2" });
@@ -622,7 +622,7 @@ namespace DoodleDash
                     CurrentFrame = new Point(0, 0);
                     break;
                 case DoodleState.Rolling:
-                    StateManager.Current.SetState(S.DoodleState, DoodleState.Rolling);
+                    StateManager.Current.SetState(StateKeys.DoodleState, DoodleState.Rolling);
                     // 200 ms per frame, but the Rolling branch of Update steps frames itself.
                     TimeSpanPerFrame = TimeSpan.FromTicks(2000000);
                     rollFrame = 0;
@@ -654,8 +654,8 @@ namespace DoodleDash
         public void Jump()
         {
             // Always cancels a queued roll, even when no jump starts.
-            StateManager.Current.SetState(S.WillGun, false);
-            if (StateManager.Current.GetState<GameState>(S.GameState) == GameState.Playing)
+            StateManager.Current.SetState(StateKeys.WillGun, false);
+            if (StateManager.Current.GetState<GameState>(StateKeys.GameState) == GameState.Playing)
            {
                 if (state == DoodleState.Running || state == DoodleState.Rolling||state==DoodleState.Hurting)
                 {
@@ -680,7 +680,7 @@ namespace DoodleDash
         /// </summary>
         public void Gun()
         {
-            StateManager.Current.SetState(S.WillGun, true);
+            StateManager.Current.SetState(StateKeys.WillGun, true);
         }
         /// <summary>
         /// True when the piece named by WillLeaveTerrianName has no positions, or the sprite is
@@ -689,7 +689,7 @@ namespace DoodleDash
         /// </summary>
         private bool JumpGap()
         {
-            switch (StateManager.Current.GetState<string>(S.WillLeaveTerrianName))
+            switch (StateManager.Current.GetState<string>(StateKeys.WillLeaveTerrianName))
             {
                 case "terrian1":
                     if (Gps.terrian1.Positions.Count > 0)

@@ -32,11 +32,11 @@ namespace DoodleDash.Sprites
         public override void Update(TimeSpan elapsedTime, TimeSpan totalTime)
         {
             // After game over, movement and blinking stop and base.Update is skipped.
-            if (StateManager.Current.GetState<GameState>(S.GameState) != GameState.Gameover)
+            if (StateManager.Current.GetState<GameState>(StateKeys.GameState) != GameState.Gameover)
             {
                 // Takes the ground's speed and direction so the star moves with the terrain.
-                Speed = StateManager.Current.GetState<Vector2>(S.Speed).X;
-                Direction = StateManager.Current.GetState<Vector2>(S.Direction);
+                Speed = StateManager.Current.GetState<Vector2>(StateKeys.Speed).X;
+                Direction = StateManager.Current.GetState<Vector2>(StateKeys.Direction);
                 // Toggles visibility every 0.1 s interval, about 133 ms at 33.3 ms frames.
                 if (timeControl.Run(elapsedTime))
                 {

@@ -3,7 +3,7 @@ namespace DoodleDash
     /// <summary>
     /// The state keys the sprites share with GamePlayScreen; each value is its own name.
     /// </summary>
-    public static class S
+    public static class StateKeys
     {
         public const string DeayOfFall = "DeayOfFall";
         public const string DeayOfJump = "DeayOfJump";
