@@ -124,36 +124,10 @@ namespace MelraRel.WP7.GameFramework
 
         #region Event
 
-        private EventHandler<LaunchingEventArgs> _Launching;
-        public event EventHandler<LaunchingEventArgs> Launching
-        {
-            // Lock-free subscribe: if another thread changes _Launching between the read and the
-            // swap, CompareExchange returns the newer delegate and the combine is retried on it,
-            // so no subscriber is lost. The other three events use the same pattern.
-            add { EventHandler<LaunchingEventArgs> tmp; var current = _Launching; do { tmp = current; var tmp2 = (EventHandler<LaunchingEventArgs>)Delegate.Combine(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Launching, tmp2, tmp); } while (current != tmp); }
-            remove { EventHandler<LaunchingEventArgs> tmp; var current = _Launching; do { tmp = current; var tmp2 = (EventHandler<LaunchingEventArgs>)Delegate.Remove(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Launching, tmp2, tmp); } while (current != tmp); }
-        }
-
-        private EventHandler<ActivatedEventArgs> _Activated;
-        public event EventHandler<ActivatedEventArgs> Activated
-        {
-            add { EventHandler<ActivatedEventArgs> tmp; var current = _Activated; do { tmp = current; var tmp2 = (EventHandler<ActivatedEventArgs>)Delegate.Combine(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Activated, tmp2, tmp); } while (current != tmp); }
-            remove { EventHandler<ActivatedEventArgs> tmp; var current = _Activated; do { tmp = current; var tmp2 = (EventHandler<ActivatedEventArgs>)Delegate.Remove(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Activated, tmp2, tmp); } while (current != tmp); }
-        }
-
-        private EventHandler<DeactivatedEventArgs> _Deactivated;
-        public event EventHandler<DeactivatedEventArgs> Deactivated
-        {
-            add { EventHandler<DeactivatedEventArgs> tmp; var current = _Deactivated; do { tmp = current; var tmp2 = (EventHandler<DeactivatedEventArgs>)Delegate.Combine(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Deactivated, tmp2, tmp); } while (current != tmp); }
-            remove { EventHandler<DeactivatedEventArgs> tmp; var current = _Deactivated; do { tmp = current; var tmp2 = (EventHandler<DeactivatedEventArgs>)Delegate.Remove(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Deactivated, tmp2, tmp); } while (current != tmp); }
-        }
-
-        private EventHandler<ClosingEventArgs> _Closing;
-        public event EventHandler<ClosingEventArgs> Closing
-        {
-            add { EventHandler<ClosingEventArgs> tmp; var current = _Closing; do { tmp = current; var tmp2 = (EventHandler<ClosingEventArgs>)Delegate.Combine(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Closing, tmp2, tmp); } while (current != tmp); }
-            remove { EventHandler<ClosingEventArgs> tmp; var current = _Closing; do { tmp = current; var tmp2 = (EventHandler<ClosingEventArgs>)Delegate.Remove(tmp, value); current = System.Threading.Interlocked.CompareExchange(ref _Closing, tmp2, tmp); } while (current != tmp); }
-        }
+        public event EventHandler<LaunchingEventArgs> Launching;
+        public event EventHandler<ActivatedEventArgs> Activated;
+        public event EventHandler<DeactivatedEventArgs> Deactivated;
+        public event EventHandler<ClosingEventArgs> Closing;
 
         #endregion
 
@@ -267,12 +241,12 @@ namespace MelraRel.WP7.GameFramework
         {
             // Copying to a local first means an unsubscribe on another thread cannot null the
             // field between the check and the call.
-            var tmp = _Launching; if (tmp != null) { tmp(sender, e); }
+            var tmp = Launching; if (tmp != null) { tmp(sender, e); }
         }
 
         private void AEGame_Activated(object sender, ActivatedEventArgs e)
         {
-            var tmp = _Activated; if (tmp != null) { tmp(sender, e); }
+            var tmp = Activated; if (tmp != null) { tmp(sender, e); }
         }
 
         private void AEGame_Deactivated(object sender, DeactivatedEventArgs e)
@@ -288,12 +262,12 @@ namespace MelraRel.WP7.GameFramework
                 }
             }
 
-            var tmp = _Deactivated; if (tmp != null) { tmp(sender, e); }
+            var tmp = Deactivated; if (tmp != null) { tmp(sender, e); }
         }
 
         private void AEGame_Closing(object sender, ClosingEventArgs e)
         {
-            var tmp = _Closing; if (tmp != null) { tmp(sender, e); }
+            var tmp = Closing; if (tmp != null) { tmp(sender, e); }
         }
 
         /// <summary>
