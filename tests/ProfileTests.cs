@@ -78,7 +78,7 @@ namespace Tests
         /// <summary>Picks the picture through the chooser's photo (0) or camera (1) button; the avatar's pixels.</summary>
         private static Color[] Choose(GameHarness harness, ProfileScreen profile, int button, string opened)
         {
-            harness.TapOn(profile, "camareBtn");
+            harness.TapOn(profile, "cameraBtn");
             TipsScreen chooser = harness.WaitFor<TipsScreen>();
             harness.Tap(chooser.GetLayer("Layer2").Children[button].Bounds.Center.ToVector2());
             Assert.Contains(opened, harness.Output.ToString());

@@ -43,7 +43,7 @@ namespace MelraRel.WP7.GameFramework
             // Keys are the storage prefix plus the mode name, so each mode has its own list; mode
             // "Arcade" gives "LatestNickname_Arcade" and "GameData_Arcade".
             var latestNicknameKey = string.Format("{0}_{1}", LATEST_NICKNAME_STORAGE_PATH, gameData.Mode.ModeName);
-            var gamDataKey = string.Format("{0}_{1}", GAME_DATA_STORAGE_PATH, gameData.Mode.ModeName);
+            var gameDataKey = string.Format("{0}_{1}", GAME_DATA_STORAGE_PATH, gameData.Mode.ModeName);
 
             // Get the list if one exists
             List<GameData> list = this.GetList(gameData.Mode);
@@ -82,7 +82,7 @@ namespace MelraRel.WP7.GameFramework
 
             // The nickname is stored even when the score did not make the list.
             settings[latestNicknameKey] = gameData.Nickname;
-            settings[gamDataKey] = list;
+            settings[gameDataKey] = list;
             settings.Save();
         }
 
@@ -98,7 +98,7 @@ namespace MelraRel.WP7.GameFramework
 
             var settings = IsolatedStorageSettings.ApplicationSettings;
             var latestNicknameKey = string.Format("{0}_{1}", LATEST_NICKNAME_STORAGE_PATH, gameData.Mode.ModeName);
-            var gamDataKey = string.Format("{0}_{1}", GAME_DATA_STORAGE_PATH, gameData.Mode.ModeName);
+            var gameDataKey = string.Format("{0}_{1}", GAME_DATA_STORAGE_PATH, gameData.Mode.ModeName);
 
             // Get the list if one exists
             List<GameData> list = this.GetList(gameData.Mode);
@@ -113,7 +113,7 @@ namespace MelraRel.WP7.GameFramework
             }
 
             settings[latestNicknameKey] = gameData.Nickname;
-            settings[gamDataKey] = list;
+            settings[gameDataKey] = list;
             settings.Save();
         }
 

@@ -27,7 +27,7 @@ namespace MelraRel.WP7.GameFramework.UI
         /// <summary>
         /// True while a drag on the mode strip is in progress; see HandleInput and Update.
         /// </summary>
-        private bool Ges;
+        private bool modeStripDragging;
         /// <summary>
         /// Holds "Local", "24H" or "History", compared as exact strings throughout.
         /// </summary>
@@ -415,7 +415,7 @@ namespace MelraRel.WP7.GameFramework.UI
                         TextShadowColor = new Color(255, 255, 255),
                         TextShadowWidth = 1f,
                     });
-                    modeButtons[i].Released += new EventHandler<TouchEventArgs>(modeBuuton_Released);
+                    modeButtons[i].Released += new EventHandler<TouchEventArgs>(modeButton_Released);
 
                     buttonLayer.AddChild(modeButtons[i]);
 
@@ -804,12 +804,11 @@ namespace MelraRel.WP7.GameFramework.UI
             {
                 return;
             }
-            // Ges marks a drag on the mode strip, and Update keeps the scope, mode, clear and
-            // profile buttons disabled while it is set. It clears only once no finger touches the
-            // screen.
+            // Update keeps the scope, mode, clear and profile buttons disabled while
+            // modeStripDragging is set. It clears only once no finger touches the screen.
             if (input.TouchState.Count == 0)
             {
-                Ges = false;
+                modeStripDragging = false;
             }
             for (int gestureIndex = 0; gestureIndex < input.Gestures.Count; gestureIndex++)
             {
@@ -832,7 +831,7 @@ namespace MelraRel.WP7.GameFramework.UI
                             // The band from y 80 to 150 is the mode strip.
                             if (gesture.Position.X > 10 && gesture.Position.X < width - PADDING && gesture.Position.Y > 80 && gesture.Position.Y <150)
                             {
-                                Ges = true;
+                                modeStripDragging = true;
                                 // If no mode button reaches past the right or the left edge, the
                                 // strip already fits and is not scrolled.
                                 for (int i = 0; i < modeButtons.Count; i++)
@@ -1074,7 +1073,7 @@ namespace MelraRel.WP7.GameFramework.UI
 
             // Scope, mode, clear and profile buttons stay disabled while either popup is open or a
             // strip drag is in progress.
-            if (NoNetLayer.Visible == true || confirmLayer.Visible == true || Ges == true)
+            if (NoNetLayer.Visible == true || confirmLayer.Visible == true || modeStripDragging == true)
             {
                 for (int i = 0; i < modeButtons.Count; i++)
                 {
@@ -2014,7 +2013,7 @@ namespace MelraRel.WP7.GameFramework.UI
             this.firstLoad = true;
         }
 
-        private void modeBuuton_Released(object sender, TouchEventArgs e)
+        private void modeButton_Released(object sender, TouchEventArgs e)
         {
             this.DataClear();
 

@@ -26,7 +26,7 @@ namespace MelraRel.WP7.GameFramework.UI
 
         private Button headImageBackGroundBtn;
         private Button submitBtn;
-        private Button camareBtn;
+        private Button cameraBtn;
 
         private Label headImageBtn;
         private Rectangle lastAdDisplayRectangle;
@@ -215,21 +215,21 @@ namespace MelraRel.WP7.GameFramework.UI
             }
             ShowLayer.AddChild(headImageBackGroundBtn);
 
-            camareBtn = new Button();
-            camareBtn.Name = "camare_button";
-            camareBtn.Background = Button_Camra;
+            cameraBtn = new Button();
+            cameraBtn.Name = "camare_button";
+            cameraBtn.Background = Button_Camra;
 
             if (width > height)
             {
-                camareBtn.Position = new Vector2(438, 214);
+                cameraBtn.Position = new Vector2(438, 214);
             }
             else
             {
-                camareBtn.Position = new Vector2(267, 365);
+                cameraBtn.Position = new Vector2(267, 365);
             }
-            camareBtn.Pressed += this.camareBtn_Pressed;
-            camareBtn.Released += this.camareBtn_Released;
-            buttonLayer.AddChild(camareBtn);
+            cameraBtn.Pressed += this.cameraBtn_Pressed;
+            cameraBtn.Released += this.cameraBtn_Released;
+            buttonLayer.AddChild(cameraBtn);
 
             submitBtn = new Button();
             submitBtn.Name = "submit_button";
@@ -311,16 +311,16 @@ namespace MelraRel.WP7.GameFramework.UI
         }
 
         
-        private void camareBtn_Pressed(object sender, System.EventArgs e)
+        private void cameraBtn_Pressed(object sender, System.EventArgs e)
         {
-            camareBtn.Background = Button_Camra_On;
+            cameraBtn.Background = Button_Camra_On;
         }
 
         void input_name_TextChanged(object sender, TextChangeEventArgs e)
         {
         }
 
-        private void camareBtn_Released(object sender, System.EventArgs e)
+        private void cameraBtn_Released(object sender, System.EventArgs e)
         {
             Popup(new TipsScreen(this, "Tips_Bg_Choose", true),1001);
         }
@@ -491,7 +491,7 @@ namespace MelraRel.WP7.GameFramework.UI
 
         private void photoChooserTask_Completed(object sender, PhotoResult e)
         {
-            camareBtn.Background = Button_Camra;
+            cameraBtn.Background = Button_Camra;
             // No EXIF data is read on this path, so a chosen photo is drawn with rotation 0.
             if (e.TaskResult == TaskResult.OK)
             {
@@ -502,7 +502,7 @@ namespace MelraRel.WP7.GameFramework.UI
 
         private void cameraCaptureTask_Completed(object sender, PhotoResult e)
         {
-            camareBtn.Background = Button_Camra;
+            cameraBtn.Background = Button_Camra;
             if (e.TaskResult == TaskResult.OK)
             {
                 // Rewound so ExifReader reads the JPEG from its start.
