@@ -25,8 +25,8 @@ namespace DoodleDash
 
         protected override void LoadContent()
         {
-            Layer layer1 = new Layer() { ZIndex = 1 };
-            Layer layer2 = new Layer() { ZIndex = 2 };
+            Layer backgroundLayer = new Layer() { ZIndex = 1 };
+            Layer buttonLayer = new Layer() { ZIndex = 2 };
 
             // Textures are loaded synchronously under "Shared" keys. UnloadContent releases these
             // same five keys, so any key added here must also be unloaded there.
@@ -38,7 +38,7 @@ namespace DoodleDash
 
             Background bg = new Background();
             bg.Image = Get<Texture2D>("Shared", "Rate_Background");
-            layer1.AddChild(bg);
+            backgroundLayer.AddChild(bg);
 
             buttonOk = new Button();
             // Each button swaps to its "_On" texture on press and acts on release.
@@ -46,19 +46,19 @@ namespace DoodleDash
             buttonOk.Position = new Vector2(521, 339);
             buttonOk.Pressed += new EventHandler<TouchEventArgs>(buttonOk_Pressed);
             buttonOk.Released += new EventHandler<TouchEventArgs>(buttonOk_Released);
-            layer2.AddChild(buttonOk);
+            buttonLayer.AddChild(buttonOk);
 
             buttonCancel = new Button();
             buttonCancel.Background = Get<Texture2D>("Shared", "Button_Skip");
             buttonCancel.Position = new Vector2(174, 339);
             buttonCancel.Pressed += new EventHandler<TouchEventArgs>(buttonCancel_Pressed);
             buttonCancel.Released += new EventHandler<TouchEventArgs>(buttonCancel_Released);
-            layer2.AddChild(buttonCancel);
+            buttonLayer.AddChild(buttonCancel);
 
-            AddLayer(layer1);
-            AddLayer(layer2);
+            AddLayer(backgroundLayer);
+            AddLayer(buttonLayer);
 
-            this.BackKeyPressed += new EventHandler<CancelEventArgs>(ResetConfirmScreen_BackKeyPressed);
+            this.BackKeyPressed += new EventHandler<CancelEventArgs>(RateScreen_BackKeyPressed);
 
             base.LoadContent();
         }
@@ -73,7 +73,7 @@ namespace DoodleDash
             base.UnloadContent();
         }
 
-        void ResetConfirmScreen_BackKeyPressed(object sender, CancelEventArgs e)
+        void RateScreen_BackKeyPressed(object sender, CancelEventArgs e)
         {
             AudioManager.Current.PlaySoundEffect("Button_Click");
             // Cancelled, as in the other popups, so the back key only closes the prompt.

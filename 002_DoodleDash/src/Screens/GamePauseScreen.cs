@@ -54,13 +54,13 @@ namespace DoodleDash.Screens
             this.BackKeyPressed += new EventHandler<CancelEventArgs>(PauseScreen_BackKeyPressed);
 
             #region layer
-            Layer layer1 = new Layer() { ZIndex = 1 };
-            Layer layer2 = new Layer() { ZIndex = 2 };
+            Layer backgroundLayer = new Layer() { ZIndex = 1 };
+            Layer buttonLayer = new Layer() { ZIndex = 2 };
 
             Background bg = new Background();
             bg.Name = "background";
             bg.Image = Get<Texture2D>("Shared", "Bg_Pause");
-            layer1.AddChild(bg);
+            backgroundLayer.AddChild(bg);
 
             {
                 button_play = new Button();
@@ -69,7 +69,7 @@ namespace DoodleDash.Screens
                 button_play.Position = new Vector2(240, 278);
                 button_play.Pressed += new EventHandler<TouchEventArgs>(button_play_Pressed);
                 button_play.Released += new EventHandler<TouchEventArgs>(button_play_Released);
-                layer2.AddChild(button_play);
+                buttonLayer.AddChild(button_play);
 
                 button_menu = new Button();
                 button_menu.Name = "button_resume";
@@ -77,7 +77,7 @@ namespace DoodleDash.Screens
                 button_menu.Position = new Vector2(453, 278);
                 button_menu.Pressed += new EventHandler<TouchEventArgs>(button_menu_Pressed);
                 button_menu.Released += new EventHandler<TouchEventArgs>(button_menu_Released);
-                layer2.AddChild(button_menu);
+                buttonLayer.AddChild(button_menu);
 
                 button_laba = new Button();
                 button_laba.Name = "button_music";
@@ -93,11 +93,11 @@ namespace DoodleDash.Screens
                 }
                 button_laba.Position = new Vector2(541, 210);
                 button_laba.Released += new EventHandler<TouchEventArgs>(button_laba_Released);
-                layer2.AddChild(button_laba);
+                buttonLayer.AddChild(button_laba);
             }
 
-            AddLayer(layer1);
-            AddLayer(layer2);
+            AddLayer(backgroundLayer);
+            AddLayer(buttonLayer);
             #endregion
 
             base.LoadContent();
