@@ -700,7 +700,7 @@ namespace DoodleDash
                             // to 0.
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -717,7 +717,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -734,7 +734,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -751,7 +751,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -768,7 +768,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -785,7 +785,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }
@@ -804,7 +804,7 @@ namespace DoodleDash
                         {
                             if (JumpGapTerrianHigh == 0)
                             {
-                                JumpGapTerrianHigh = (int)Gps.FindNextTerrain()[0];
+                                JumpGapTerrianHigh = Gps.FindNextTerrain()[0];
                             }
                             return true;
                         }

@@ -430,7 +430,7 @@ namespace DoodleDash.Screens
                         }
                         else if (terrian8.Positions.Count <= 1)
                         {
-                            terrian8.Positions.Add(terrian8.Positions[terrian8.Positions.Count - 1] + new Vector2((float)(terrian8.Width-5), 0));
+                            terrian8.Positions.Add(terrian8.Positions[terrian8.Positions.Count - 1] + new Vector2(terrian8.Width-5, 0));
                         }
                         if (!StateManager.Current.GetState<bool>("FirstPressed"))
                         {
@@ -459,7 +459,7 @@ namespace DoodleDash.Screens
                         // tile by 5 px. HandleTerrian then builds onward from it.
                         if (!StateManager.Current.GetState<bool>("HasAddTerrian9"))
                         {
-                            terrian9.Positions.Add(terrian8.Positions[terrian8.Positions.Count - 1] + new Vector2((float)(terrian8.Width-5), 0));
+                            terrian9.Positions.Add(terrian8.Positions[terrian8.Positions.Count - 1] + new Vector2(terrian8.Width-5, 0));
                             StateManager.Current.SetState<bool>("HasAddTerrian9", true);
                         }
                         if (!StateManager.Current.GetState<bool>("FirstTerrian"))
@@ -1790,7 +1790,7 @@ namespace DoodleDash.Screens
                         AudioManager.Current.PlaySoundEffect("DeaOfJump", false);
                         // The doodle is moved to 30 px short of the next piece's left edge and 40
                         // px down, so the fall animation starts against that edge.
-                        doodle.Position += new Vector2((float)(FindNextTerrain()[1]) - doodle.Position.X - 30, 40);
+                        doodle.Position += new Vector2(FindNextTerrain()[1] - doodle.Position.X - 30, 40);
                         StateManager.Current.SetState<bool>("DeayOfFall", true);
                         doodle.GameoverAnimation(DoodleState.Falling);
                         StateManager.Current.SetState<GameState>("GameState", GameState.Gameover);
