@@ -1319,15 +1319,8 @@ namespace MelraRel.WP7.GameFramework.UI
             // is shown instead.
             if (myRecordController.Scores.Length > 0 && myRecordController.Scores[0].User.OwnsCurrentSession)
             {
-                if (selectedMode.Order == Order.DESC)
-                {
-                    myRecord.Text = Leaderboard.Current.FormatScore(selectedMode, myRecordController.Scores[0].Result).Elide(myRecord.Width, myRecord.Font);
-                }
-                else
-                {
-                    // Result is formatted as submitted for every Order, as in the page rows.
-                    myRecord.Text = Leaderboard.Current.FormatScore(selectedMode, myRecordController.Scores[0].Result).Elide(myRecord.Width, myRecord.Font);
-                }
+                // Result is formatted as submitted for every Order, as in the page rows.
+                myRecord.Text = Leaderboard.Current.FormatScore(selectedMode, myRecordController.Scores[0].Result).Elide(myRecord.Width, myRecord.Font);
                 myRank.Text = myRecordController.Scores[0].Rank.ToString().Elide(myRank.Width, myRank.Font);
 
                 ToggleLoadingBar(false);
