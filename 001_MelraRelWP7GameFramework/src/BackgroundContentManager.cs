@@ -226,14 +226,10 @@ namespace MelraRel.WP7.GameFramework
         /// </summary>
         public void UnLoad()
         {
-            foreach (AssetGroup ag in cache.Values)
+            foreach (string group in cache.Keys.ToList())
             {
-                foreach (Asset asset in ag.Assets.Values)
-                {
-                    DisposeTexture(asset);
-                }
+                UnLoad(group);
             }
-            cache.Clear();
             loadedCounter = 0;
         }
         /// <summary>
