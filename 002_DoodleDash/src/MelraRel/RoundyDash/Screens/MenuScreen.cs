@@ -161,8 +161,7 @@ namespace MelraRel.RoundyDash.Screens
             AddLayer(btnLayer);
             AddLayer(logoLayer);
 
-            if ((Context as DoodleDashGame).BannerAd != null)
-                (Context as DoodleDashGame).BannerAd.Visible = true;
+            (Context as DoodleDashGame).BannerAd?.Visible = true;
 
             base.LoadContent();
 

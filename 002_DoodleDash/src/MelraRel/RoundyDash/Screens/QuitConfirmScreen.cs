@@ -76,8 +76,7 @@ namespace MelraRel.RoundyDash.Screens
             AddLayer(backgroundLayer);
             AddLayer(buttonLayer);
 
-            if ((Context as DoodleDashGame).BannerAd != null)
-                (Context as DoodleDashGame).BannerAd.Visible = false;
+            (Context as DoodleDashGame).BannerAd?.Visible = false;
 
             base.LoadContent();
         }
@@ -108,8 +107,7 @@ namespace MelraRel.RoundyDash.Screens
 
         void button_yes_Released(object sender, EventArgs e)
         {
-            if ((Context as DoodleDashGame).BannerAd != null)
-                (Context as DoodleDashGame).BannerAd.Visible = true;
+            (Context as DoodleDashGame).BannerAd?.Visible = true;
             (Context as DoodleDashGame).Exit();
         }
 
@@ -141,8 +139,7 @@ namespace MelraRel.RoundyDash.Screens
 
         void button_no_Released(object sender, EventArgs e)
         {
-            if ((Context as DoodleDashGame).BannerAd != null)
-                (Context as DoodleDashGame).BannerAd.Visible = true;
+            (Context as DoodleDashGame).BannerAd?.Visible = true;
             ExitScreen();
         }
 
@@ -152,8 +149,7 @@ namespace MelraRel.RoundyDash.Screens
             // Cancelling keeps the back press from going on to any further handling, so it only
             // closes this prompt.
             e.Cancel = true;
-            if ((Context as DoodleDashGame).BannerAd != null)
-                (Context as DoodleDashGame).BannerAd.Visible = true;
+            (Context as DoodleDashGame).BannerAd?.Visible = true;
             ExitScreen();
         }
     }
